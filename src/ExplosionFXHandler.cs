@@ -1,0 +1,137 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ExplosionFXHandler : MonoBehaviour
+{	
+	[System.NonSerialized]
+	public static int NONE = 0;
+	[System.NonSerialized]
+	public static int MEGABOMB = 1;
+	
+	[System.NonSerialized]
+	public static int LIVE = 1;
+	[System.NonSerialized]
+	public static int DEAD = 2;
+	
+	public int type = ExplosionFXHandler.NONE;
+	
+	/// <summary>
+	/// The object is pooled and reused: once it has shrunk, a MEGABOMB goes back to LIVE and is
+	/// deactivated rather than destroyed.
+	/// </summary>
+	private int state = LIVE;
+	
+	private Transform objectTransform;
+	private Renderer objectRenderer;
+	private Color colorExplosion;
+	
+	public void Start()
+	{
+		objectTransform = transform;
+		objectRenderer = renderer;
+		
+		// The material is expected to have a _TintColor property; its alpha is animated for the
+		// fade.
+		colorExplosion = objectRenderer.material.GetColor("_TintColor");
+	}
+	
+	public void Update()
+	{
+		if(LoopHandler.gameInPause)
+			return;
+		
+		float deltaTime = Time.deltaTime;
+		
+		if(deltaTime > 0.0625f)
+			deltaTime = 0.0625f;
+		
+		if(state == LIVE)
+		{
+			// The object grows at 16 units/s until it reaches 6 (plain) or 10 (megabomb), then
+			// starts shrinking.
+			if((objectTransform.localScale.x >= 6.0f && type == ExplosionFXHandler.NONE)
+			|| (objectTransform.localScale.x >= 10.0f && type == ExplosionFXHandler.MEGABOMB))
+				state = DEAD;
+			else
+			{
+				Vector3 scaleVec = objectTransform.localScale;
+				scaleVec.x = scaleVec.x + (deltaTime * 16.0f);
+				objectTransform.localScale = scaleVec;
+
+				float y = objectTransform.localScale.x;
+				scaleVec = objectTransform.localScale;
+				scaleVec.z = y;
+				scaleVec.y = y;
+				objectTransform.localScale = scaleVec;
+
+				// The alpha rises 2.5 per second while growing and is clamped to [0, 1].
+				colorExplosion.a = Mathf.Clamp(colorExplosion.a + (2.5f * deltaTime), 0, 1);
+				objectRenderer.material.SetColor("_TintColor", colorExplosion);
+			
+				var tmpOffSetY = objectRenderer.material.mainTextureOffset.y + (deltaTime * 3);
+				Vector2 offSet = objectRenderer.material.mainTextureOffset;
+				offSet.y = tmpOffSetY;
+				objectRenderer.material.mainTextureOffset = offSet;
+				
+				// Wraps the scrolling texture offset back into [0, 1] so it never drifts to large
+				// values.
+				if(objectRenderer.material.mainTextureOffset.y > 1)
+				{
+					var tmpOffSetYNormalized = objectRenderer.material.mainTextureOffset.y - 1;
+					offSet = objectRenderer.material.mainTextureOffset;
+					offSet.y = tmpOffSetYNormalized;
+					objectRenderer.material.mainTextureOffset = offSet;
+				}
+			}
+		}
+		else
+		if(state == DEAD)
+		{
+			if(objectTransform.localScale.x <= 0)
+			{
+				if(type == ExplosionFXHandler.NONE)
+					Destroy(gameObject);
+				else
+				{
+					objectTransform.localScale = Vector3.zero;
+				
+					colorExplosion.a = 0;
+					objectRenderer.material.SetColor("_TintColor", colorExplosion);
+
+					state = LIVE;
+					gameObject.SetActive(false);
+				}
+			}
+			else
+			{
+				// The clamp to 6 also cuts a megabomb from 10 to 6 on its first shrinking frame.
+				var tmpScale = Mathf.Clamp(objectTransform.localScale.x - (deltaTime * 16.0f), 0, 6);
+				Vector3 scaleVec = objectTransform.localScale;
+				scaleVec.x = tmpScale;
+				objectTransform.localScale = scaleVec;
+
+				float y = objectTransform.localScale.x;
+				scaleVec = objectTransform.localScale;
+				scaleVec.z = y;
+				scaleVec.y = y;
+				objectTransform.localScale = scaleVec;
+
+				colorExplosion.a = colorExplosion.a - (2.5f * deltaTime);
+				objectRenderer.material.SetColor("_TintColor", colorExplosion);
+			
+				var tmpOffSetY = objectRenderer.material.mainTextureOffset.y + (deltaTime * 3);
+				Vector2 offSet = objectRenderer.material.mainTextureOffset;
+				offSet.y = tmpOffSetY;
+				objectRenderer.material.mainTextureOffset = offSet;
+				
+				if(objectRenderer.material.mainTextureOffset.y > 1)
+				{
+					var tmpOffSetYNormalized = objectRenderer.material.mainTextureOffset.y - 1;
+					offSet = objectRenderer.material.mainTextureOffset;
+					offSet.y = tmpOffSetYNormalized;
+					objectRenderer.material.mainTextureOffset = offSet;
+				}
+			}
+		}
+	}
+}
