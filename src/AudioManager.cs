@@ -150,6 +150,7 @@ public class AudioManager : MonoBehaviour
 			uiButtonPressedSFX = (AudioClip)Resources.Load("Audio/SFX/ui_button_pressed");
 		if(uiButtonSpPressedSFX == null)
 			uiButtonSpPressedSFX = (AudioClip)Resources.Load("Audio/SFX/ui_button_special_pressed");
+		menuMusicClip = (AudioClip)Resources.Load("Audio/menu_theme_loop");
 		uiShowTitleSFX = (AudioClip)Resources.Load("Audio/SFX/ui_show_title");
 		uiTouchToStartSFX = uiShowTitleSFX;
 		uiClearDataSFX = uiShowTitleSFX;

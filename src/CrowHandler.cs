@@ -243,8 +243,6 @@ public class CrowHandler:MonoBehaviour {
      zoomIn = false;
     }
    }
-   
-   objectTransform.position += moveDirection;
   }
   else if(state == LIVE) {
    if(seekerScript.state == SeekerHandler.TARGET_SEARCH) {

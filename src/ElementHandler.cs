@@ -120,6 +120,7 @@ public class ElementHandler : MonoBehaviour
 		objectTransform.localEulerAngles = Vector3.zero;
 		objectTransform.localScale = baseScale;
 		objectTransform.gameObject.SetActive(value: true);
+		GetComponent<Collider>().enabled = true;
 	}
 
 	public virtual void Start()

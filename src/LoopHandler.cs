@@ -1535,7 +1535,7 @@ public class LoopHandler : MonoBehaviour
                 ActivateUI();
                 ScoreHandler.FlushComboStats();
                 stageScript.SaveData();
-                if (PlayerHandler.level+1 >= 12){
+                if (PlayerHandler.level+1 >= 13){
                    textStatMaxPowLevel.text = "Max Pow Lv: 13 (max)";
                 } else{
                    textStatMaxPowLevel.text = "Max Pow Lv: "+(PlayerHandler.level+1);
@@ -1623,6 +1623,7 @@ public class LoopHandler : MonoBehaviour
                         if (saveMeForAction == WATCH_VIDEO || (!adsRemoved &&  ChartboostAndroid.hasCachedRewardedVideo("Default"))){
                             saveMeForAction = WATCH_VIDEO;
                             safeSavePause = true;
+                            requestVideo = true;
                             ChartboostAndroid.showRewardedVideo("Default");
                         } else if (saveMeForAction == SHARE_ON_GOOGLE_PLUS){
                             safeSavePause = true;

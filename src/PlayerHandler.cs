@@ -345,8 +345,8 @@ public class PlayerHandler : MonoBehaviour
 
     public virtual void Update()
     {
-        // While paused, footsteps are paused and muted, the animator is frozen and the controller
-        // is disabled. No LIVE or DEAD logic runs.
+        // While paused, footsteps are paused and muted (resuming plays them again), the animator is
+        // frozen and the controller is disabled. No LIVE or DEAD logic runs.
         if (LoopHandler.gameInPause)
         {
             if (LoopHandler.enableSound != 0 && footstepASource != null && footstepASource.clip != null && footstepASource.isPlaying)
@@ -362,6 +362,12 @@ public class PlayerHandler : MonoBehaviour
         }
         else
         {
+            if (footstepASource != null && footstepASource.clip != null && !footstepASource.isPlaying && footstepASource.mute)
+            {
+                footstepASource.Play();
+                footstepASource.mute = false;
+            }
+
             if (playerAnimator.speed < 1.0f)
                 playerAnimator.speed = 1.0f;
             

@@ -256,7 +256,7 @@ public class PlayerShotHandler : MonoBehaviour
         }
         if (type == TYPE_BASE)
         {
-            AudioManager.PlaySoundFX(AudioManager.SCYTHE_SPECIAL_ATK);
+            AudioManager.PlaySoundFX(AudioManager.SCYTHE_BASIC_ATK);
         }
         else
         {

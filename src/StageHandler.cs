@@ -662,6 +662,8 @@ public class StageHandler : MonoBehaviour
 			LoopHandler.maxDistTraveled = (int)ScoreHandler.distTraveled;
 			PlayerPrefs.SetInt("maxDistTraveled", (int)ScoreHandler.distTraveled);
 		}
+		for (int i = 0; i < LoopHandler.missionsGlobalStatus.Length; i++)
+			PlayerPrefs.SetInt("missionsGlobalStatus-" + i, LoopHandler.missionsGlobalStatus[i]);
 		PlayerPrefs.Save();
 	}
 	

@@ -1,0 +1,222 @@
+// The example program's session: it plays the engine's part for the game. It builds the scene
+// (Scene.Build), runs 60 frames per game second in simulated time, turns typed commands into
+// input, and prints what a player would see. It never sets the game's flags or calls its
+// handlers: it only feeds input and reads what is on screen.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+public class Session
+{
+    public const float FrameTime = 1f / 60f;
+
+    static readonly Dictionary<int, string> ScreenNames = new Dictionary<int, string>
+    {
+        { 0, "SPLASH" }, { 1, "MENU" }, { 2, "SETTINGS" }, { 6, "PLAY" }, { 7, "PAUSE" }, { 8, "GAME OVER" },
+    };
+
+    readonly TextWriter output;
+    public readonly bool Android;
+    public Scene Scene { get; private set; }
+    public bool Ended { get; private set; }
+
+    // What was last printed, so only changes are printed.
+    int lastScreen = -2;
+    string lastButtons = "";
+    int lastStage = -1;
+    float hudTimer;
+    readonly Dictionary<TextMesh, string> shownTexts = new Dictionary<TextMesh, string>();
+
+    public Session(string platform, int seed, string prefsPath, TextWriter output)
+    {
+        this.output = output;
+        Android = platform == "android";
+        ResetStatics();
+        EngineHost.Reset();
+        EngineHost.Platform = Android ? RuntimePlatform.Android : RuntimePlatform.WindowsPlayer;
+        EngineHost.Seed(seed);
+        EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        EngineHost.PrefsPath = prefsPath;
+        EngineHost.Log = line => output.WriteLine(line);
+        EngineHost.SoundStarted = OnSound;
+        EngineHost.LoadScene(() => Scene = Scene.Build());
+    }
+
+    /// <summary>
+    /// The game keeps its state in statics, as the engine's fresh process would start them: every
+    /// static field of the game's and the plug-ins' types goes back to its default, then to the
+    /// value its own initializer gives.
+    /// </summary>
+    static void ResetStatics()
+    {
+        foreach (var assembly in new[] { typeof(LoopHandler).Assembly, typeof(RaycastCharacterController).Assembly })
+        {
+            foreach (var type in assembly.GetTypes())
+            {
+                if (type.IsGenericTypeDefinition || type.IsDefined(typeof(CompilerGeneratedAttribute), false))
+                    continue;
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsLiteral && !field.IsInitOnly)
+                        field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                }
+                type.TypeInitializer?.Invoke(null, null);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs one typed command; answers false for a command it does not know.
+    /// </summary>
+    public bool Run(string line)
+    {
+        var words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#"))
+            return true;
+        switch (words[0])
+        {
+            case "wait":
+                Wait(words.Length > 1 ? float.Parse(words[1], CultureInfo.InvariantCulture) : 1f);
+                return true;
+            case "tap":
+                return words.Length > 1 && Tap(words[1]);
+            case "key":
+                if (words.Length < 2 || (words[1] != "escape" && words[1] != "r"))
+                    return false;
+                EngineHost.KeyDown(words[1] == "r" ? KeyCode.R : KeyCode.Escape);
+                Step();
+                return true;
+            case "rclick":
+                EngineHost.MouseClick(1, new Vector2(EngineHost.ScreenWidth / 2f, EngineHost.ScreenHeight / 2f));
+                Step();
+                return true;
+            case "background":
+                output.WriteLine("(the game is sent to the background and back)");
+                EngineHost.ApplicationPause(true);
+                Step();
+                EngineHost.ApplicationPause(false);
+                Step();
+                return true;
+            case "quit":
+                Quit();
+                return true;
+        }
+        return false;
+    }
+
+    public void Wait(float seconds)
+    {
+        for (int i = 0; i < Mathf.Round(seconds / FrameTime) && !Ended; i++)
+            Step();
+    }
+
+    /// <summary>
+    /// A click (desktop) or a touch (Android) aimed through the camera at the named object; the
+    /// game's own ray test decides what was hit.
+    /// </summary>
+    public bool Tap(string name)
+    {
+        var target = EngineHost.Find(name, false);
+        if (target == null)
+        {
+            output.WriteLine("(nothing called '" + name + "' is on screen)");
+            Step();
+            return true;
+        }
+        var aim = target.collider != null ? target.collider.bounds.center : target.transform.position;
+        var point = Camera.main.WorldToScreenPoint(aim);
+        if (Android)
+            EngineHost.Touch(new Vector2(point.x, point.y));
+        else
+            EngineHost.MouseClick(0, new Vector2(point.x, point.y));
+        Step();
+        return true;
+    }
+
+    public void Quit()
+    {
+        if (Ended)
+            return;
+        EngineHost.ApplicationQuit();
+        Ended = true;
+        output.WriteLine("(the game has ended)");
+    }
+
+    public void Step()
+    {
+        if (Ended)
+            return;
+        EngineHost.Frame(FrameTime);
+        Observe();
+        if (EngineHost.QuitRequested)
+            Quit();
+    }
+
+    void OnSound(AudioSource source, AudioClip clip, bool oneShot)
+    {
+        if (source.mute)
+            return;
+        output.WriteLine((source == Scene.Music ? "music: " : "sound: ") + clip.name);
+    }
+
+    /// <summary>
+    /// Prints what changed on screen since the last frame.
+    /// </summary>
+    void Observe()
+    {
+        if (LoopHandler.loopMainState != lastScreen)
+        {
+            lastScreen = LoopHandler.loopMainState;
+            output.WriteLine("== " + (ScreenNames.TryGetValue(lastScreen, out var s) ? s : "SCREEN " + lastScreen) + " ==");
+        }
+        var buttons = string.Join(", ", Scene.Buttons.Where(Tappable).Select(b => b.name).Distinct());
+        if (buttons != lastButtons)
+        {
+            lastButtons = buttons;
+            if (buttons.Length > 0)
+                output.WriteLine("buttons: " + buttons);
+        }
+        foreach (var text in Scene.Texts)
+        {
+            bool shown = text != null && text.gameObject.activeInHierarchy && text.renderer.enabled && text.renderer.material.color.a > 0.05f
+                && text.transform.lossyScale.x > 0.05f;
+            shownTexts.TryGetValue(text, out var last);
+            if (shown && last != text.text)
+                output.WriteLine("text: " + text.text.Replace("\n", " "));
+            if (shown)
+                shownTexts[text] = text.text;
+            else
+                shownTexts.Remove(text);
+        }
+        if (StageHandler.currentStage != lastStage)
+        {
+            lastStage = StageHandler.currentStage;
+            if (lastStage > 0)
+                output.WriteLine("stage " + lastStage);
+        }
+        if (LoopHandler.loopMainState == LoopHandler.PLAY_STATE && StageHandler.stageState == StageHandler.UPDATING && !LoopHandler.gameInPause)
+        {
+            hudTimer += FrameTime;
+            if (hudTimer >= 1f)
+            {
+                hudTimer = 0;
+                output.WriteLine("hud: " + Scene.Loop.textPlayScore.text + " | " + Scene.Loop.textPlayDist.text + " | "
+                    + ScoreHandler.coinsCollectedCount + " coins | " + Scene.Loop.textPlayerLevel.text);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A button can be tapped when it is on screen at a size a finger can hit.
+    /// </summary>
+    static bool Tappable(Renderer button)
+    {
+        return button.gameObject.activeInHierarchy && button.collider != null && button.collider.enabled
+            && button.collider.bounds.size.x > 0.01f;
+    }
+}
