@@ -16,7 +16,8 @@ public class Scene
     public LoopHandler Loop;
     public AudioSource Music;
     public readonly List<Renderer> Buttons = new List<Renderer>();
-    public readonly List<Renderer> OffMarks = new List<Renderer>();
+    /// <summary>Pictures the session reports when they show: the splash logo and the settings' off marks.</summary>
+    public readonly List<Renderer> Pictures = new List<Renderer>();
     public readonly List<TextMesh> Texts = new List<TextMesh>();
     Transform prefabs;
     AudioClip footstep;
@@ -98,7 +99,9 @@ public class Scene
 
         // Splash: the logo, and the sign-in frame the scripts raycast (never opened).
         loop.splashScreenTransform = Obj("SplashScreen", ui, Vector3.zero, Vector3.one).transform;
-        var logo = Quad("Logo", loop.splashScreenTransform, Vector3.zero, new Vector3(0.6f, 0.3f, 1), "img_logo");
+        var logo = Quad("splash_logo", loop.splashScreenTransform, Vector3.zero, new Vector3(0.6f, 0.3f, 1), "img_logo");
+        logo.sharedMaterial.color = new Color(1, 1, 1, 0);
+        Pictures.Add(logo);
         loop.logoEffectScript = logo.gameObject.AddComponent<LogoEffectHandler>();
         var gplus = Quad("GPlusFrame", loop.splashScreenTransform, Vector3.zero, new Vector3(0.8f, 0.5f, 1), "img_menu_frame_google_plus");
         loop.buttonGPlusCloseCollider = Box(Obj("GPlusClose", gplus.transform, new Vector3(0.4f, 0.4f, 0), new Vector3(0.1f, 0.1f, 1)), false, Vector3.one);
@@ -221,10 +224,10 @@ public class Scene
         return mesh;
     }
 
-    Renderer OffMark(string name, Transform button)
+    MeshRenderer OffMark(string name, Transform button)
     {
         var mark = Quad(name, button, new Vector3(0, 0, -0.005f), Vector3.one * 0.1f, "button_disable_setting");
-        OffMarks.Add(mark);
+        Pictures.Add(mark);
         mark.gameObject.SetActive(false);
         return mark;
     }
@@ -424,6 +427,10 @@ public class Scene
                 floating.gameObject.tag = StageHandler.FLOATING_PLAT;
                 Box(floating.gameObject, false, Vector3.one);
             }
+            // Only the layouts that Init picks are shown.
+            deco.gameObject.SetActive(false);
+            act.gameObject.SetActive(false);
+            handler.terrainList[i].gameObject.SetActive(false);
         }
         return root.transform;
     }

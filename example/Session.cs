@@ -31,6 +31,7 @@ public class Session
     int lastStage = -1;
     float hudTimer;
     readonly Dictionary<TextMesh, string> shownTexts = new Dictionary<TextMesh, string>();
+    readonly HashSet<Renderer> shownPictures = new HashSet<Renderer>();
 
     public Session(string platform, int seed, string prefsPath, TextWriter output)
     {
@@ -47,27 +48,35 @@ public class Session
         EngineHost.LoadScene(() => Scene = Scene.Build());
     }
 
+    static List<KeyValuePair<FieldInfo, object>> initialStatics;
+
     /// <summary>
-    /// The game keeps its state in statics, as the engine's fresh process would start them: every
-    /// static field of the game's and the plug-ins' types goes back to its default, then to the
-    /// value its own initializer gives.
+    /// The game keeps its state in statics. A session starts them as a fresh process would: the
+    /// first session records every static field of the game's and the plug-ins' types as their
+    /// initializers left it, and each session puts those values back (arrays as new copies).
     /// </summary>
     static void ResetStatics()
     {
-        foreach (var assembly in new[] { typeof(LoopHandler).Assembly, typeof(RaycastCharacterController).Assembly })
+        if (initialStatics == null)
         {
-            foreach (var type in assembly.GetTypes())
+            initialStatics = new List<KeyValuePair<FieldInfo, object>>();
+            foreach (var assembly in new[] { typeof(LoopHandler).Assembly, typeof(RaycastCharacterController).Assembly })
             {
-                if (type.IsGenericTypeDefinition || type.IsDefined(typeof(CompilerGeneratedAttribute), false))
-                    continue;
-                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                foreach (var type in assembly.GetTypes())
                 {
-                    if (!field.IsLiteral && !field.IsInitOnly)
-                        field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                    if (type.IsGenericTypeDefinition || type.IsDefined(typeof(CompilerGeneratedAttribute), false))
+                        continue;
+                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (!field.IsLiteral && !field.IsInitOnly)
+                            initialStatics.Add(new KeyValuePair<FieldInfo, object>(field, field.GetValue(null)));
+                    }
                 }
-                type.TypeInitializer?.Invoke(null, null);
             }
         }
+        foreach (var entry in initialStatics)
+            entry.Key.SetValue(null, entry.Value is Array array ? array.Clone() : entry.Value);
     }
 
     /// <summary>
@@ -192,6 +201,18 @@ public class Session
                 shownTexts[text] = text.text;
             else
                 shownTexts.Remove(text);
+        }
+        foreach (var picture in Scene.Pictures)
+        {
+            bool shown = picture.gameObject.activeInHierarchy && picture.enabled && picture.sharedMaterial.color.a > 0.05f;
+            if (shown != shownPictures.Contains(picture))
+            {
+                output.WriteLine((shown ? "shown: " : "hidden: ") + picture.name);
+                if (shown)
+                    shownPictures.Add(picture);
+                else
+                    shownPictures.Remove(picture);
+            }
         }
         if (StageHandler.currentStage != lastStage)
         {
