@@ -32,7 +32,7 @@ public class Scene
     void BuildAll()
     {
         prefabs = EngineHost.PrefabHolder.transform;
-        footstep = Resources.Load("Audio/SFX/player_jump") as AudioClip;
+        footstep = AudioClip.Create("footsteps", 22050, 1, 44100, false);
 
         var rig = Obj("CameraRig", null, new Vector3(0, 7.5f, 16), Vector3.one);
         rig.transform.eulerAngles = new Vector3(0, 180, 0);

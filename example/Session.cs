@@ -237,7 +237,14 @@ public class Session
     /// </summary>
     static bool Tappable(Renderer button)
     {
-        return button.gameObject.activeInHierarchy && button.collider != null && button.collider.enabled
-            && button.collider.bounds.size.x > 0.01f;
+        if (!button.gameObject.activeInHierarchy || button.collider.bounds.size.x < 0.01f)
+            return false;
+        for (var t = button.transform; t != null; t = t.parent)
+        {
+            var transition = t.GetComponent<ScreenTransition>();
+            if (transition != null && transition.state != ScreenTransition.NONE)
+                return false;
+        }
+        return true;
     }
 }

@@ -8,6 +8,9 @@ namespace UnityEngine
     {
         public float length { get; }
         internal AudioClip(string name, float length) { this.name = name; this.length = length; }
+        /// <summary>A silent clip of the given length, for the host's scene.</summary>
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+            => new AudioClip(name, (float)lengthSamples / frequency);
     }
 
     public class AudioSource : Behaviour
