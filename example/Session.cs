@@ -20,6 +20,9 @@ public class Session
         { 0, "SPLASH" }, { 1, "MENU" }, { 2, "SETTINGS" }, { 6, "PLAY" }, { 7, "PAUSE" }, { 8, "GAME OVER" },
     };
 
+    static readonly string[] Themes = { "red", "orange", "green", "yellow", "cyan", "blue", "magenta", "white" };
+    static readonly string[] Tilts = { "", ", camera tilts left", ", camera levels", ", camera tilts right", "" };
+
     readonly TextWriter output;
     public readonly bool Android;
     public Scene Scene { get; private set; }
@@ -166,18 +169,21 @@ public class Session
             Quit();
     }
 
-    void OnSound(AudioSource source, AudioClip clip, bool oneShot)
-    {
-        if (source.mute)
-            return;
-        output.WriteLine((source == Scene.Music ? "music: " : "sound: ") + clip.name);
-    }
+    // A sound is heard if its source is not muted once the frame is over: the engine lets a
+    // script unmute a source right after Play (PlayerHandler and ZombieHandler resume so).
+    readonly List<(AudioSource source, AudioClip clip)> started = new List<(AudioSource, AudioClip)>();
+
+    void OnSound(AudioSource source, AudioClip clip, bool oneShot) => started.Add((source, clip));
 
     /// <summary>
     /// Prints what changed on screen since the last frame.
     /// </summary>
     void Observe()
     {
+        foreach (var (source, clip) in started)
+            if (!source.mute)
+                output.WriteLine((source == Scene.Music ? "music: " : "sound: ") + clip.name);
+        started.Clear();
         if (LoopHandler.loopMainState != lastScreen)
         {
             lastScreen = LoopHandler.loopMainState;
@@ -218,7 +224,7 @@ public class Session
         {
             lastStage = StageHandler.currentStage;
             if (lastStage > 0)
-                output.WriteLine("stage " + lastStage);
+                output.WriteLine("stage " + lastStage + ": theme " + Themes[StageHandler.envType] + Tilts[StageHandler.camAnimState]);
         }
         if (LoopHandler.loopMainState == LoopHandler.PLAY_STATE && StageHandler.stageState == StageHandler.UPDATING && !LoopHandler.gameInPause)
         {
