@@ -33,7 +33,9 @@ public class Session
     string lastButtons = "";
     int lastStage = -1;
     float hudTimer;
-    readonly Dictionary<TextMesh, string> shownTexts = new Dictionary<TextMesh, string>();
+    string seenButtons = "";
+    readonly Dictionary<TextMesh, string> seenTexts = new Dictionary<TextMesh, string>();
+    readonly Dictionary<TextMesh, string> printedTexts = new Dictionary<TextMesh, string>();
     readonly HashSet<Renderer> shownPictures = new HashSet<Renderer>();
 
     public Session(string platform, int seed, string prefsPath, TextWriter output)
@@ -189,24 +191,26 @@ public class Session
             lastScreen = LoopHandler.loopMainState;
             output.WriteLine("== " + (ScreenNames.TryGetValue(lastScreen, out var s) ? s : "SCREEN " + lastScreen) + " ==");
         }
+        // What stays on screen for two frames is printed (a screen swap can flash the old one for a frame).
         var buttons = string.Join(", ", Scene.Buttons.Where(Tappable).Select(b => b.name).Distinct());
-        if (buttons != lastButtons)
+        if (buttons == seenButtons && buttons != lastButtons)
         {
             lastButtons = buttons;
             if (buttons.Length > 0)
                 output.WriteLine("buttons: " + buttons);
         }
+        seenButtons = buttons;
         foreach (var text in Scene.Texts)
         {
-            bool shown = text != null && text.gameObject.activeInHierarchy && text.renderer.enabled && text.renderer.material.color.a > 0.05f
+            bool shown = text.gameObject.activeInHierarchy && text.renderer.enabled && text.renderer.material.color.a > 0.05f
                 && text.transform.lossyScale.x > 0.05f;
-            shownTexts.TryGetValue(text, out var last);
-            if (shown && last != text.text)
-                output.WriteLine("text: " + text.text.Replace("\n", " "));
-            if (shown)
-                shownTexts[text] = text.text;
-            else
-                shownTexts.Remove(text);
+            var now = shown ? text.text : null;
+            seenTexts.TryGetValue(text, out var before);
+            printedTexts.TryGetValue(text, out var printed);
+            if (now != null && now == before && now != printed)
+                output.WriteLine("text: " + now.Replace("\n", " "));
+            printedTexts[text] = now == null ? null : now == before ? now : printed;
+            seenTexts[text] = now;
         }
         foreach (var picture in Scene.Pictures)
         {
