@@ -16,7 +16,7 @@ public class Scene
     public LoopHandler Loop;
     public AudioSource Music;
     public readonly List<Renderer> Buttons = new List<Renderer>();
-    /// <summary>Pictures the session reports when they show: the splash logo and the settings' off marks.</summary>
+    /// <summary>Pictures the session reports when they show: the splash logo, the settings' off marks, the special scythe's icon (and the player's hat, which the session adds).</summary>
     public readonly List<Renderer> Pictures = new List<Renderer>();
     public readonly List<TextMesh> Texts = new List<TextMesh>();
     Transform prefabs;
@@ -160,8 +160,9 @@ public class Scene
         loop.textLevelUp = Announcement("Text_LevelUp", play, new Vector3(0, 0.12f, 0), "Pow-Lv Up!");
         loop.textNewPow = Announcement("Text_NewPow", play, new Vector3(0, 0.07f, 0), "");
         loop.textNewSpecialBonus = Announcement("Text_NewSpecialBonus", play, new Vector3(0, 0.02f, 0), "");
-        loop.iconScytheRenderer = Quad("IconScythe", play, new Vector3(-0.42f, 0.16f, 0), new Vector3(0.06f, 0.06f, 1), "img_ingame_scythe_icon");
+        loop.iconScytheRenderer = Quad("scythe_icon", play, new Vector3(-0.42f, 0.16f, 0), new Vector3(0.06f, 0.06f, 1), "img_ingame_scythe_icon");
         loop.iconScytheRenderer.gameObject.AddComponent<BounceEffect>();
+        Pictures.Add(loop.iconScytheRenderer);
         var howTo = Obj("HowTo", play, Vector3.zero, Vector3.one).AddComponent<HowToPlayManager>();
         howTo.pages = new GameObject[LoopHandler.HOW_TO_COUNT];
         string[] pages = {
@@ -267,7 +268,7 @@ public class Scene
         handler.scytheBlueMat = new Material("scythe_blue");
         handler.scytheMagentaMat = new Material("scythe_magenta");
 
-        var hat = Quad("Hat", player.transform, new Vector3(0, 2.2f, 0), Vector3.zero, "hat");
+        var hat = Quad("hat", player.transform, new Vector3(0, 2.2f, 0), Vector3.zero, "hat");
         handler.hatGO = hat.gameObject;
         handler.trailRenderer = hat.gameObject.AddComponent<TrailRenderer>();
         handler.trailRenderer.time = 1f;
@@ -456,7 +457,8 @@ public class Scene
         {
             var pumpkin = Quad("Pumpkin0" + (i + 1), prefabs, Vector3.zero, Vector3.one * 1.2f, "pumpkin");
             pumpkin.gameObject.layer = PUMPKIN;
-            Box(pumpkin.gameObject, true, Vector3.one);
+            // It stands on its pivot, as the zombies do: PlatformHandler sets it on the ground.
+            Box(pumpkin.gameObject, true, Vector3.one, new Vector3(0, 0.5f, 0));
             var handler = pumpkin.gameObject.AddComponent<PumpkinHandler>();
             handler.pumpkinSmashHitFXPrefab = smash;
             handler.sliceFXPrefab = slice;

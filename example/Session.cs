@@ -200,21 +200,27 @@ public class Session
                 output.WriteLine("buttons: " + buttons);
         }
         seenButtons = buttons;
+        // Copies made in play: the record line's distance text and the player's hat show too.
+        if (EngineHost.Find("TextDist", false)?.GetComponent<TextMesh>() is TextMesh record && !Scene.Texts.Contains(record))
+            Scene.Texts.Add(record);
+        if (EngineHost.Find("hat", false)?.renderer is Renderer hat && !Scene.Pictures.Contains(hat))
+            Scene.Pictures.Add(hat);
         foreach (var text in Scene.Texts)
         {
-            bool shown = text.gameObject.activeInHierarchy && text.renderer.enabled && text.renderer.material.color.a > 0.05f
-                && text.transform.lossyScale.x > 0.05f;
-            var now = shown ? text.text : null;
+            bool shown = text != null && text.gameObject.activeInHierarchy && text.renderer.enabled && text.renderer.material.color.a > 0.05f
+                && text.transform.lossyScale.x > 0.05f && text.renderer.isVisible;
+            // A text that pops up again elsewhere (a score at each kill) is seen again.
+            var now = shown ? text.text + "@" + text.transform.localPosition : null;
             seenTexts.TryGetValue(text, out var before);
             printedTexts.TryGetValue(text, out var printed);
             if (now != null && now == before && now != printed)
-                output.WriteLine("text: " + now.Replace("\n", " "));
+                output.WriteLine("text: " + text.text.Replace("\n", " "));
             printedTexts[text] = now == null ? null : now == before ? now : printed;
             seenTexts[text] = now;
         }
         foreach (var picture in Scene.Pictures)
         {
-            bool shown = picture.gameObject.activeInHierarchy && picture.enabled && picture.sharedMaterial.color.a > 0.05f;
+            bool shown = picture != null && picture.gameObject.activeInHierarchy && picture.enabled && picture.sharedMaterial.color.a > 0.05f;
             if (shown != shownPictures.Contains(picture))
             {
                 output.WriteLine((shown ? "shown: " : "hidden: ") + picture.name);
