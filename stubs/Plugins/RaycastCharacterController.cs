@@ -43,7 +43,6 @@ public class RaycastCharacterController : MonoBehaviour
     bool airJumpUsed;
 
     public bool IsGrounded { get; private set; }
-    public bool IsStunned => stunTime > 0f;
     /// Vertical speed, in units per second (positive = rising).
     public float VerticalSpeed => verticalSpeed;
 

@@ -135,7 +135,6 @@ namespace UnityEngine
 
         public void Play(string stateName) => currentState = stateName;
         public void SetLayerWeight(int layer, float weight) => weights[layer] = weight;
-        public float GetLayerWeight(int layer) => weights.TryGetValue(layer, out var w) ? w : layer == 0 ? 1 : 0;
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => floats[id] = value;
         public float GetFloat(string name) => GetFloat(StringToHash(name));
