@@ -59,7 +59,7 @@ public class Scene
             go.SetActive(false);
 
         // The generator point runs ahead of the camera, at the platforms' depth.
-        var genPoint = Obj("GenPoint", rig.transform, new Vector3(14, -7.5f, 7.5f), Vector3.one, GENERATOR).AddComponent<GenPointHandler>();
+        var genPoint = Obj("GenPoint", rig.transform, new Vector3(16, -7.5f, 7.5f), Vector3.one, GENERATOR).AddComponent<GenPointHandler>();
         Box(genPoint.gameObject, true, new Vector3(1, 4, 6));
 
         var ui = Obj("UI", cam.transform, new Vector3(0, 0, 1), Vector3.one).transform;
@@ -250,7 +250,7 @@ public class Scene
 
     Transform BuildPlayer()
     {
-        var player = Obj("Player", prefabs, new Vector3(1, PlatformHandler.DEFUALT_Y, 8.5f), Vector3.one, PLAYER);
+        var player = Obj("Player", prefabs, new Vector3(-2, PlatformHandler.DEFUALT_Y, 8.5f), Vector3.one, PLAYER);
         var handler = player.AddComponent<PlayerHandler>();
         handler.playerInput = player.AddComponent<PlayerInput>();
         handler.rcc = Controller(player, handler.playerInput);
@@ -341,12 +341,12 @@ public class Scene
         handler.defaultBlockList = new Renderer[3];
         for (int i = 0; i < 3; i++)
         {
-            var block = Quad("DefaultBlock" + (i + 1), root.transform, new Vector3(4 - 10 * i, 0, 8.5f), new Vector3(10, 10.2f, 3), "platform_block");
+            var block = Quad("DefaultBlock" + (i + 1), root.transform, new Vector3(1 - 10 * i, 0, 8.5f), new Vector3(10, 10.2f, 3), "platform_block");
             block.gameObject.layer = PLATFORM;
             Box(block.gameObject, false, Vector3.one);
             handler.defaultBlockList[i] = block;
         }
-        var ragdoll = Obj("Ragdoll", root.transform, new Vector3(1, 9, 8.5f), Vector3.one, RAGDOLL);
+        var ragdoll = Obj("Ragdoll", root.transform, new Vector3(-2, 9, 8.5f), Vector3.one, RAGDOLL);
         var rh = ragdoll.AddComponent<RagdollHandler>();
         var body = ragdoll.AddComponent<Rigidbody>();
         body.isKinematic = true;
@@ -358,7 +358,7 @@ public class Scene
         skin.AddComponent<VisibilityHandler>().ragdollScript = rh;
         rh.fxSmokePrefab = Fx("FxRagdollSmoke");
         handler.rh = rh;
-        handler.soulFxTransform = Quad("SoulFx", root.transform, new Vector3(1, 20, 8.5f), Vector3.one, "fx_soul").transform;
+        handler.soulFxTransform = Quad("SoulFx", root.transform, new Vector3(-2, 20, 8.5f), Vector3.one, "fx_soul").transform;
         return root.transform;
     }
 

@@ -252,7 +252,7 @@ public class FlowTests
     public void MissionsReachedInARunAreSavedWithItsDataThenUnlockAchievementsOnePerFrameOnAndroidAndStayDone()
     {
         // 200 m, 25 kills and 50 coins on desktop, where no one signs in.
-        var game = SkipHowTo(new GameRun("desktop", 2).ToMenu().StartRun());
+        var game = SkipHowTo(new GameRun("desktop", 36).ToMenu().StartRun());
         var done = LoopHandler.missionsGlobalStatus;
         game.Play(90, () => done[0] + done[4] + done[7] == 3);
         Assert.Equal(new[] { 1, 0, 0, 0, 1, 0, 0, 1, 0, 0, 0 }, done);

@@ -113,7 +113,7 @@ public sealed class GameRun
                 return "key r";
             }
         }
-        return attack && world.Target(now, 0) != null ? "rclick" : null;
+        return attack && world.Target(now, 0) != null ? (Session.Android ? "tap attack" : "rclick") : null;
     }
 
     struct Body { public float x, y, vy; public bool ground, air; }

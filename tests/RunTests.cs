@@ -61,7 +61,7 @@ public class RunTests
         }
         Assert.InRange(touched, 0.45f, 0.6f);
         game.Do("wait 0.1");
-        Assert.InRange(Player.position.x, 0, 1);
+        Assert.InRange(Player.position.x, -3, -2);
         Assert.Equal(PlatformHandler.DEFUALT_Y, Player.position.y, 3);
         Assert.Equal(StageHandler.UPDATING, StageHandler.stageState);
         Assert.Matches("== PLAY ==.*sound: descending_soul.*stage 1: theme red.*text: Get ready.*text: Run!.*sound: bonus_crow.*sound: player_jump",
@@ -134,7 +134,7 @@ public class RunTests
     [Fact]
     public void RightClickOrAttackThrowsScytheThatKillsReachesFurtherAndReturnsBigZombieTakesThree()
     {
-        var game = Run(15).Play(4);
+        var game = Run(38).Play(4);
         var near = Throw(game, "rclick");
         Assert.InRange(near.far, 5.9f, 6.3f);
         Assert.Equal(0, near.back);
@@ -163,7 +163,7 @@ public class RunTests
     [Fact]
     public void GeneratorLaysPooledPiecesWithGapsStepsHazardsAndBonusesAndFreesPassedOnes()
     {
-        var game = Run(3).Play(4);
+        var game = Run(14).Play(4);
         var stage = game.Session.Scene.Loop.stageScript;
         var pools = stage.block30List.Concat(stage.block15List).Concat(stage.platformFull10List).Concat(stage.platformFull5List).ToArray();
         var live = pools.Where(p => p.platformState == PlatformHandler.LIVE).ToHashSet();
@@ -249,8 +249,8 @@ public class RunTests
     [Fact]
     public void ZombiesWaitWalkStopAtObstaclesQueueAndDieInPitsPumpkinsHopOrPulse()
     {
-        var (seen, _) = Watch(Run(20).Play(4), s => s.Contains("stopped by Zombie04(Clone)"));
-        Assert.Subset(seen, new HashSet<string> { "waits", "walks at the player", "stopped by Rock", "stopped by Zombie04(Clone)", "pumpkin hops", "pumpkin pulses" });
+        var (seen, _) = Watch(Run(223).Play(4), s => s.Contains("stopped by Zombie02(Clone)"));
+        Assert.Subset(seen, new HashSet<string> { "waits", "walks at the player", "stopped by Rock", "stopped by Zombie02(Clone)", "pumpkin hops", "pumpkin pulses" });
         // One that walks into a pit falls and is put away, unhurt by any scythe.
         var game = Run(11).Play(4);
         var (_, fallen) = Watch(game, s => s.Contains("falls"));
@@ -303,7 +303,7 @@ public class RunTests
     [Fact]
     public void QuestionCubeBouncesAndGivesStarCrowOrScytheWithTextSoundAndEffect()
     {
-        var game = Run(2);
+        var game = Run(211);
         var kinds = new List<string>();
         string[] scythes = { "", "Red-Scythe", "Blue-Scythe", "Violet-Scythe" };
         int[] ammo = { 0, PlayerHandler.MAX_RED_SCYTHE_SHOOTS, PlayerHandler.MAX_BLUE_SCYTHE_SHOOTS, PlayerHandler.MAX_MAGENTA_SCYTHE_SHOOTS };
@@ -341,7 +341,7 @@ public class RunTests
             game.Play(1);
             Assert.False(cube.gameObject.activeInHierarchy);
         }
-        Assert.Equal(new[] { "Red-Scythe", "Star", "Crow", "Blue-Scythe", "Violet-Scythe" }, kinds.Distinct());
+        Assert.Equal(new[] { "Red-Scythe", "Violet-Scythe", "Crow", "Blue-Scythe", "Star" }, kinds.Distinct());
     }
 
     [Fact]
