@@ -98,8 +98,6 @@ public class LogoEffectHandler : MonoBehaviour
 
 	private void SetAlpha(float alpha)
 	{
-		Color color = objectRenderer.material.color;
-		color.a = alpha;
-		objectRenderer.material.color = color;
+		SimpleTextHandler.SetAlpha(objectRenderer, alpha);
 	}
 }

@@ -123,9 +123,6 @@ public class Simple2TextHandler : MonoBehaviour
 
 	private void SetAlpha(TextMesh text, float alpha)
 	{
-		Renderer textRenderer = text.GetComponent<Renderer>();
-		Color color = textRenderer.material.color;
-		color.a = alpha;
-		textRenderer.material.color = color;
+		SimpleTextHandler.SetAlpha(text.GetComponent<Renderer>(), alpha);
 	}
 }

@@ -142,8 +142,16 @@ public class SimpleTextHandler : MonoBehaviour
 
 	private void SetAlpha(float alpha)
 	{
-		Color color = objectRenderer.material.color;
+		SetAlpha(objectRenderer, alpha);
+	}
+
+	/// <summary>
+	/// Sets the alpha of a renderer's own material; the logo and the two-part texts fade this way too.
+	/// </summary>
+	public static void SetAlpha(Renderer fadedRenderer, float alpha)
+	{
+		Color color = fadedRenderer.material.color;
 		color.a = alpha;
-		objectRenderer.material.color = color;
+		fadedRenderer.material.color = color;
 	}
 }
