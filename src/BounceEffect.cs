@@ -123,10 +123,8 @@ public class BounceEffect : MonoBehaviour
 			if(multi_time < 0)
 				multi_time = -multi_time;
 			
-			multi_time += defaultScale.x;
-			
-			tmpVec.x = multi_time;
-			tmpVec.y = multi_time;
+			tmpVec.x = multi_time + defaultScale.x;
+			tmpVec.y = multi_time + defaultScale.y;
 			// Only x and y bounce; z keeps its default so flat UI elements are not stretched in
 			// depth.
 			tmpVec.z = defaultScale.z;

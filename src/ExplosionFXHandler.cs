@@ -104,8 +104,8 @@ public class ExplosionFXHandler : MonoBehaviour
 			}
 			else
 			{
-				// The clamp to 6 also cuts a megabomb from 10 to 6 on its first shrinking frame.
-				var tmpScale = Mathf.Clamp(objectTransform.localScale.x - (deltaTime * 16.0f), 0, 6);
+				// Shrinks from the size it grew to: 6 (plain) or 10 (megabomb).
+				var tmpScale = Mathf.Clamp(objectTransform.localScale.x - (deltaTime * 16.0f), 0, type == ExplosionFXHandler.MEGABOMB ? 10 : 6);
 				Vector3 scaleVec = objectTransform.localScale;
 				scaleVec.x = tmpScale;
 				objectTransform.localScale = scaleVec;

@@ -2698,6 +2698,7 @@ public class LoopHandler : MonoBehaviour
     {
         if (requestVideo){
             requestVideo = false;
+            safeSavePause = false;
             EtceteraAndroid.showAlert( "Video Unavailable", "Please try again in a few minutes.", "Ok" );
         }
     }

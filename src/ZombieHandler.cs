@@ -232,11 +232,11 @@ public class ZombieHandler : MonoBehaviour
 		
 		bc.enabled = true;
 		
+		gameObject.SetActive(true);
+
 		// audio
 		if(audio != null && audio.clip != null)
 			audio.Play();
-
-		gameObject.SetActive(true);
 	}
 
 	/// <summary>

@@ -245,6 +245,19 @@ public class FlowTests
         Assert.DoesNotContain("[ad] rewarded video", shared);
     }
 
+    [Fact]
+    public void WhenTheOfferedVideoFailsToLoadTheCountdownGoesOnToRetryAndMenu()
+    {
+        var game = SkipHowTo(new GameRun("android").ToMenu().StartRun());
+        WaitFor(game, "text: Watch a few-sec Video-Ad!");
+        // The cached video expires before it is shown.
+        typeof(Prime31.ChartboostAndroid).GetField("cachedAds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        game.Do("wait 1", "tap save_me", "wait 1");
+        Assert.Contains("[alert] Video Unavailable", game.Since());
+        WaitFor(game, "buttons: menu, retry", 15).Do("tap menu", "wait 3");
+        Assert.Contains("== MENU ==", game.Since());
+    }
+
     static string[] Unlocked(string frame) =>
         frame.Split('\n').Where(l => l.StartsWith("[play games] achievement unlocked: ")).Select(l => l.Substring(l.Length - 2)).ToArray();
 
