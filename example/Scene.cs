@@ -250,7 +250,7 @@ public class Scene
 
     Transform BuildPlayer()
     {
-        var player = Obj("Player", prefabs, new Vector3(-2, PlatformHandler.DEFUALT_Y, 8.5f), Vector3.one, PLAYER);
+        var player = Obj("Player", prefabs, new Vector3(-2, PlatformHandler.DEFAULT_Y, 8.5f), Vector3.one, PLAYER);
         var handler = player.AddComponent<PlayerHandler>();
         handler.playerInput = player.AddComponent<PlayerInput>();
         handler.rcc = Controller(player, handler.playerInput);
@@ -382,14 +382,14 @@ public class Scene
     }
 
     /// <summary>
-    /// A platform piece: the box (its x scale is its width, its top at DEFUALT_Y), two scene
+    /// A platform piece: the box (its x scale is its width, its top at DEFAULT_Y), two scene
     /// layouts, two acts with coin slots, rocks and forks (and a floating platform on wide pieces),
     /// and two terrains.
     /// </summary>
     Transform BuildPiece(string name, float width, Transform qCube)
     {
         var root = Obj(name, prefabs, Vector3.zero, Vector3.one);
-        var box = Quad("Platform", root.transform, new Vector3(0, 0, 8.5f), new Vector3(width, 2 * PlatformHandler.DEFUALT_Y, 3), "platform");
+        var box = Quad("Platform", root.transform, new Vector3(0, 0, 8.5f), new Vector3(width, 2 * PlatformHandler.DEFAULT_Y, 3), "platform");
         box.gameObject.layer = PLATFORM;
         Box(box.gameObject, false, Vector3.one);
         var handler = box.gameObject.AddComponent<PlatformHandler>();
@@ -402,7 +402,7 @@ public class Scene
             var deco = Obj("Scene0" + (i + 1), root.transform, new Vector3(0, 0, 8.5f), Vector3.one).transform;
             Quad("Tree", deco, new Vector3(width * (i == 0 ? 0.25f : -0.25f), 2, 2.5f), new Vector3(1, 4, 0.1f), "tree");
             handler.sceneList[i] = deco;
-            handler.terrainList[i] = Quad("Terrain0" + (i + 1), root.transform, new Vector3(0, PlatformHandler.DEFUALT_Y, 8.5f), new Vector3(width, 0.1f, 3), "terrain_0" + (i + 1)).transform;
+            handler.terrainList[i] = Quad("Terrain0" + (i + 1), root.transform, new Vector3(0, PlatformHandler.DEFAULT_Y, 8.5f), new Vector3(width, 0.1f, 3), "terrain_0" + (i + 1)).transform;
             var act = Obj("Act0" + (i + 1), root.transform, new Vector3(0, 0, 8.5f), Vector3.one).transform;
             handler.actList[i] = act;
             // Coin slots every 2.5 units (one at the centre, for the question cube).

@@ -75,7 +75,7 @@ public class LoopHandler : MonoBehaviour
     [System.NonSerialized]
     public static int HOW_TO_COUNT = 5;
     [System.NonSerialized]
-    public static float BALOON_BTN_MAX_SCALE = 1.00f;
+    public static float BALLOON_BTN_MAX_SCALE = 1.00f;
 
     // Game's loop states info.
     [System.NonSerialized]
@@ -2349,9 +2349,9 @@ public class LoopHandler : MonoBehaviour
         textPlayDist.transform.localPosition = new Vector3(0.42f*relationAR, 0.22f, 0);
         defaultTitleScale = eGameTitleRenderer.transform.localScale;
         if (deviceScreenAR == SCREEN_AR_3_2 || deviceScreenAR == SCREEN_AR_4_3){
-            BALOON_BTN_MAX_SCALE *= relationAR;
+            BALLOON_BTN_MAX_SCALE *= relationAR;
         } else{
-            BALOON_BTN_MAX_SCALE *= relationAR*0.5f;
+            BALLOON_BTN_MAX_SCALE *= relationAR*0.5f;
         }
         Mesh energyBarForegroundMesh = energyBarForegroundMeshFilter.mesh;
         Vector3[] vertices = energyBarForegroundMesh.vertices;

@@ -12,9 +12,9 @@ public class PlatformHandler : MonoBehaviour
 	[NonSerialized]
 	public static int LIVE = 0;
 	[NonSerialized]
-	public static float DEFUALT_Y = 5.1f;
+	public static float DEFAULT_Y = 5.1f;
 	[NonSerialized]
-	public static float DEFUALT_Z = 8.5f;
+	public static float DEFAULT_Z = 8.5f;
 	/// <summary>
 	/// Starts DEAD; only Init sets LIVE, and only OnBecameInvisible sets it back to DEAD.
 	/// </summary>
@@ -83,7 +83,7 @@ public class PlatformHandler : MonoBehaviour
 					scenePosition.x = objectTransform.localPosition.x;
 					sceneList[i].localPosition = scenePosition;
 					scenePosition = sceneList[i].localPosition;
-					scenePosition.y = objectTransform.localPosition.y + PlatformHandler.DEFUALT_Y;
+					scenePosition.y = objectTransform.localPosition.y + PlatformHandler.DEFAULT_Y;
 					sceneList[i].localPosition = scenePosition;
 				}
 				else
@@ -104,7 +104,7 @@ public class PlatformHandler : MonoBehaviour
 					actPosition.x = objectTransform.localPosition.x;
 					actList[i].localPosition = actPosition;
 					actPosition = actList[i].localPosition;
-					actPosition.y = objectTransform.localPosition.y + PlatformHandler.DEFUALT_Y;
+					actPosition.y = objectTransform.localPosition.y + PlatformHandler.DEFAULT_Y;
 					actList[i].localPosition = actPosition;
 				}
 				else
@@ -175,7 +175,7 @@ public class PlatformHandler : MonoBehaviour
 				{
 					slot = bonusSlots[i].transform;
 					Vector3 cubePosition = slot.position;
-					cubePosition.y = PlatformHandler.DEFUALT_Y + objectTransform.localPosition.y + 4f;
+					cubePosition.y = PlatformHandler.DEFAULT_Y + objectTransform.localPosition.y + 4f;
 					// Only a slot within 0.1 of the segment's centre x can take the cube, and at
 					// most one cube is placed per segment, because the loop stops after the first
 					// successful roll.
@@ -252,7 +252,7 @@ public class PlatformHandler : MonoBehaviour
 						if (enemyRoll > 0 && enemyRoll <= pumpkinLimit)
 						{
 							Vector3 pumpkinPosition = slot.position;
-							pumpkinPosition.y = PlatformHandler.DEFUALT_Y + objectTransform.localPosition.y;
+							pumpkinPosition.y = PlatformHandler.DEFAULT_Y + objectTransform.localPosition.y;
 							pumpkins[i].transform.position = pumpkinPosition;
 							layerMask = 1 << StageHandler.OBSTACLE | 1 << StageHandler.PLATFORM_FLOAT;
 							capsuleOffset = new Vector3(0f, -6f, 0f);
@@ -290,7 +290,7 @@ public class PlatformHandler : MonoBehaviour
 						else if (enemyRoll > pumpkinLimit && enemyRoll <= zombieLimit)
 						{
 							Vector3 zombiePosition = slot.position;
-							zombiePosition.y = PlatformHandler.DEFUALT_Y + objectTransform.localPosition.y;
+							zombiePosition.y = PlatformHandler.DEFAULT_Y + objectTransform.localPosition.y;
 							bool bigZombie = false;
 							if (UnityEngine.Random.Range(1, 101) <= LevelsConfigurator.BIG_ZOMBIE_PROB)
 							{

@@ -116,7 +116,7 @@ public class StageHandler : MonoBehaviour
 	[NonSerialized] public static Vector3 lastPlayerPos = Vector3.zero;
 	[NonSerialized] public static Vector3 lastPlatformPos = Vector3.zero;
 	[NonSerialized] public static Vector3 lastPlatformWidth = Vector3.zero;
-	[NonSerialized] public static int lastPlatformHeigth = PLATFORM_Y_POS_ID01;
+	[NonSerialized] public static int lastPlatformHeight = PLATFORM_Y_POS_ID01;
 	[NonSerialized] public static int lastPlatformDist = (int)PLATFORM_DIST_LOW;
 	[NonSerialized] public static int needMessageType = MSG_NONE;
 	[NonSerialized] public static int camAnimState = CAM_ROTATION_DONE;
@@ -511,15 +511,15 @@ public class StageHandler : MonoBehaviour
 					// the y the prefab already had. platformDrop marks a step down from a higher
 					// platform.
 					if (good > 0 && good <= low01) {
-						if (lastPlatformHeigth > PLATFORM_Y_POS_ID02) platformDrop = true;
-						lastPlatformHeigth = StageHandler.PLATFORM_Y_POS_ID02;
+						if (lastPlatformHeight > PLATFORM_Y_POS_ID02) platformDrop = true;
+						lastPlatformHeight = StageHandler.PLATFORM_Y_POS_ID02;
 						transform.localPosition = new Vector3(transform.localPosition.x,
 							PLATFORM_Y_POS_02,
 							transform.localPosition.z);
 					} else if (good > low01 && good <= low02) {
-						if (lastPlatformHeigth > PLATFORM_Y_POS_ID01) platformDrop = true;
+						if (lastPlatformHeight > PLATFORM_Y_POS_ID01) platformDrop = true;
 						// PLATFORM_Y_POS_01 is never assigned here, so it stays 0.
-						lastPlatformHeigth = StageHandler.PLATFORM_Y_POS_ID01;
+						lastPlatformHeight = StageHandler.PLATFORM_Y_POS_ID01;
 						transform.localPosition = new Vector3(transform.localPosition.x,
 							PLATFORM_Y_POS_01,
 							transform.localPosition.z);
@@ -585,7 +585,7 @@ public class StageHandler : MonoBehaviour
 		lastPlayerPos = Vector3.zero;
 		lastPlatformPos = Vector3.zero;
 		lastPlatformWidth = Vector3.zero;
-		lastPlatformHeigth = PLATFORM_Y_POS_ID01;
+		lastPlatformHeight = PLATFORM_Y_POS_ID01;
 		lastPlatformDist = (int)PLATFORM_DIST_LOW;
 		platformDrop = false;
 		platformHole = false;

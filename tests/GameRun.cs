@@ -266,7 +266,7 @@ public sealed class GameRun
                         dead[target] = i + 4 + (int)Math.Ceiling((b.x - 0.7f - target.Near(i + 1)) / (15 + target.Speed(i + 1)) / Dt);
                     nextShot = i + shotEvery;
                 }
-                if (b.y < 1 || b.vy < 0 && !b.ground && b.y < PlatformHandler.DEFUALT_Y - 0.5f || things.Any(t => !(dead.TryGetValue(t, out int end) && end <= i + 1)
+                if (b.y < 1 || b.vy < 0 && !b.ground && b.y < PlatformHandler.DEFAULT_Y - 0.5f || things.Any(t => !(dead.TryGetValue(t, out int end) && end <= i + 1)
                     && t.high[i + 1] > b.y && t.low[i + 1] < b.y + 2 && t.Near(i + 1) > b.x - 0.4f && t.x0 < b.x + 0.4f))
                     return 2 * i;
                 if (b.ground && b.x > want + 0.01f)

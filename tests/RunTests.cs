@@ -57,12 +57,12 @@ public class RunTests
         for (int i = 0; i < 100 && figure.gameObject.activeInHierarchy; i++, game.Do("wait 0.05"))
         {
             Assert.Null(Player);
-            touched += figure.position.y < PlatformHandler.DEFUALT_Y ? 0.05f : 0;
+            touched += figure.position.y < PlatformHandler.DEFAULT_Y ? 0.05f : 0;
         }
         Assert.InRange(touched, 0.45f, 0.6f);
         game.Do("wait 0.1");
         Assert.InRange(Player.position.x, -3, -2);
-        Assert.Equal(PlatformHandler.DEFUALT_Y, Player.position.y, 3);
+        Assert.Equal(PlatformHandler.DEFAULT_Y, Player.position.y, 3);
         Assert.Equal(StageHandler.UPDATING, StageHandler.stageState);
         Assert.Matches("== PLAY ==.*sound: descending_soul.*stage 1: theme red.*text: Get ready.*text: Run!.*sound: bonus_crow.*sound: player_jump",
             game.Since().Replace("\n", " "));
