@@ -4,8 +4,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue "Pause, game over, continue, missions and ads": each job through the example's scene and
-/// its typed commands. Runs are lost by doing nothing: the figure runs into a hazard or a pit.
+/// Pause, game over, continue, missions and ads, through the example's scene and its typed
+/// commands. Runs are lost by doing nothing: the figure runs into a hazard or a pit.
 /// </summary>
 public class FlowTests
 {
@@ -224,7 +224,7 @@ public class FlowTests
         var silent = game.Since();
         Assert.Contains("== GAME OVER ==", silent);
         Assert.DoesNotContain("music:", silent);
-        // The footsteps are left out: see the report.
+        // The footsteps play on awake, whatever the setting.
         Assert.DoesNotMatch("sound: (?!footsteps)", silent);
         Assert.False(music.isPlaying);
     }

@@ -3,7 +3,7 @@ using Prime31;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The menu jobs (issue "Start"), on desktop and Android.</summary>
+/// <summary>The splash, the main menu and the settings, on desktop and Android.</summary>
 public class MenuTests
 {
     [Theory]

@@ -30,7 +30,7 @@ static class Bare
     }
 }
 
-/// <summary>The rules the jobs rest on (issue "Build", item 7), through the game's own classes.</summary>
+/// <summary>Rules of the game checked on its own classes, mostly in bare scenes.</summary>
 public class RulesTests
 {
     [Fact]

@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue "Play": runs started with `tap start` and driven with the typed commands, mostly by the
-/// test's player (GameRun.Play); one test a job, on seeds where the run gets there.
+/// Runs started with `tap start` and driven with the typed commands, mostly by the test's
+/// player (GameRun.Play); each on a seed where the run gets to what it checks.
 /// </summary>
 public class RunTests
 {

@@ -4,10 +4,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The mended slips (issue "Mend the slips"): each test fails without its mend. The missions
-/// saved with the run's data are covered in FlowTests.
+/// Single behaviours of the game's scripts, each checked on its own. The missions saved with
+/// the run's data are covered in FlowTests.
 /// </summary>
-public class SlipTests
+public class BehaviourTests
 {
     /// <summary>At the menu, for a player who switched the how-to pages off in an earlier launch.</summary>
     static GameRun Game(string platform = "desktop")
