@@ -183,7 +183,7 @@ public class BonusHandler : MonoBehaviour
 	/// </summary>
 	public virtual void Start()
 	{
-		if (!(objectTransform != null))
+		if (objectTransform == null)
 		{
 			objectRenderer = GetComponent<Renderer>();
 			objectTransform = GetComponent<Transform>();
@@ -224,7 +224,7 @@ public class BonusHandler : MonoBehaviour
 			// Grows 2.5 units per second from 0.1, reaching 1 in about 0.36 s, then snaps to
 			// exactly 1.
 			objectTransform.localScale = objectTransform.localScale + new Vector3(dt, dt, dt) * 2.5f;
-			if (!(objectTransform.localScale.x > 1f))
+			if (objectTransform.localScale.x <= 1f)
 			{
 				return;
 			}
@@ -237,7 +237,7 @@ public class BonusHandler : MonoBehaviour
 			if (bonusType == BONUS_COIN)
 			{
 				angleRot += dt * 250f;
-				if (!(angleRot < 360f))
+				if (angleRot >= 360f)
 				{
 					angleRot -= 360f;
 				}
@@ -291,7 +291,7 @@ public class BonusHandler : MonoBehaviour
 					scale = objectTransform.localScale;
 					scale.y += dt * 3f;
 					objectTransform.localScale = scale;
-					if (!(objectTransform.localScale.y < 1.25f))
+					if (objectTransform.localScale.y >= 1.25f)
 					{
 						subState = SCALE_UP_FINISH;
 					}
@@ -302,7 +302,7 @@ public class BonusHandler : MonoBehaviour
 					scale.x += dt;
 					scale.y += dt;
 					objectTransform.localScale = scale;
-					if (!(objectTransform.localScale.y < 1.35f))
+					if (objectTransform.localScale.y >= 1.35f)
 					{
 						subState = SCALE_DW;
 					}
@@ -313,7 +313,7 @@ public class BonusHandler : MonoBehaviour
 					scale.x += dt * 3f;
 					scale.y -= dt * 3f;
 					objectTransform.localScale = scale;
-					if (!(objectTransform.localScale.y > 1f))
+					if (objectTransform.localScale.y <= 1f)
 					{
 						subState = SCALE_DW_FINISH;
 					}
@@ -323,7 +323,7 @@ public class BonusHandler : MonoBehaviour
 					scale = objectTransform.localScale;
 					scale.x -= dt * 3f;
 					objectTransform.localScale = scale;
-					if (!(objectTransform.localScale.x > 1f))
+					if (objectTransform.localScale.x <= 1f)
 					{
 						subState = FINISH;
 					}
@@ -331,7 +331,7 @@ public class BonusHandler : MonoBehaviour
 				else if (subState == FINISH)
 				{
 					objectTransform.localScale = objectTransform.localScale - new Vector3(dt * 3f, dt * 3f, dt * 3f);
-					if (!(objectTransform.localScale.x > 0f))
+					if (objectTransform.localScale.x <= 0f)
 					{
 						state = DEAD;
 						// Resets the brick flag so the bounce does not restart on the next hit.

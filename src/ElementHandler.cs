@@ -125,7 +125,7 @@ public class ElementHandler : MonoBehaviour
 
 	public virtual void Start()
 	{
-		if (!(objectTransform != null))
+		if (objectTransform == null)
 		{
 			objectTransform = GetComponent<Transform>();
 			objectRenderer = GetComponent<Renderer>();
@@ -218,7 +218,7 @@ public class ElementHandler : MonoBehaviour
 			{
 				// Sinks at 3 per second while shaking and is freed once 2 units below its rest
 				// height.
-				if (!(objectTransform.localPosition.y > basePos.y - 2f))
+				if (objectTransform.localPosition.y <= basePos.y - 2f)
 				{
 					FreeElement();
 					return;
@@ -258,7 +258,7 @@ public class ElementHandler : MonoBehaviour
 	public virtual void OnBecameInvisible()
 	{
 		// A rock still under its rest height stays alive when off screen, so it can finish rising.
-		if (isVisible && !(objectTransform.localPosition.y < basePos.y))
+		if (isVisible && objectTransform.localPosition.y >= basePos.y)
 		{
 			FreeElement();
 		}

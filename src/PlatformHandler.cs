@@ -159,7 +159,7 @@ public class PlatformHandler : MonoBehaviour
 						dropLimit = objectTransform.localPosition.x + objectTransform.localScale.x * widthFactor * 0.5f;
 						// While a platform drop is active, hazards at or past dropLimit stay
 						// unplaced, leaving the far end clear.
-						if (!(element.transform.position.x < dropLimit) && StageHandler.platformDrop)
+						if (element.transform.position.x >= dropLimit && StageHandler.platformDrop)
 						{
 							continue;
 						}
@@ -179,7 +179,7 @@ public class PlatformHandler : MonoBehaviour
 					// Only a slot within 0.1 of the segment's centre x can take the cube, and at
 					// most one cube is placed per segment, because the loop stops after the first
 					// successful roll.
-					if (!(cubePosition.x > objectTransform.position.x + 0.1f) && !(cubePosition.x < objectTransform.position.x - 0.1f))
+					if (cubePosition.x <= objectTransform.position.x + 0.1f && cubePosition.x >= objectTransform.position.x - 0.1f)
 					{
 						int cubeRoll = UnityEngine.Random.Range(1, 101);
 						if (qCubeScript != null && cubeRoll <= LevelsConfigurator.QCUBE_PROB)
@@ -234,7 +234,7 @@ public class PlatformHandler : MonoBehaviour
 						slot = bonusSlots[slotIndex].transform;
 						// Past dropLimit, no enemy is placed during a drop or when the last gap is
 						// near the high distance. Slots tagged NO_CHANGE are never used.
-						if (!(slot.position.x < dropLimit) && StageHandler.platformDrop || !(slot.position.x < dropLimit) && StageHandler.lastPlatformDist >= StageHandler.PLATFORM_DIST_HIGH - 0.5f || bonusSlots[slotIndex].CompareTag(StageHandler.NO_CHANGE))
+						if (slot.position.x >= dropLimit && StageHandler.platformDrop || slot.position.x >= dropLimit && StageHandler.lastPlatformDist >= StageHandler.PLATFORM_DIST_HIGH - 0.5f || bonusSlots[slotIndex].CompareTag(StageHandler.NO_CHANGE))
 						{
 							continue;
 						}
@@ -300,7 +300,7 @@ public class PlatformHandler : MonoBehaviour
 								{
 									if (!bigZombiePlaced)
 									{
-										if (!(slot.position.x > objectTransform.localPosition.x))
+										if (slot.position.x <= objectTransform.localPosition.x)
 										{
 											bigZombie = true;
 										}
@@ -386,7 +386,7 @@ public class PlatformHandler : MonoBehaviour
 							bool holeMode = false;
 							// Stage 1 or earlier, a small segment during a hole, a big zombie, or
 							// a spot past dropLimit during a hole all turn holeMode on.
-							if (StageHandler.currentStage <= 1 || (!isLarge && !isMedium && StageHandler.platformHole || (bigZombie || !(zombiePosition.x < dropLimit) && StageHandler.platformHole)))
+							if (StageHandler.currentStage <= 1 || (!isLarge && !isMedium && StageHandler.platformHole || (bigZombie || zombiePosition.x >= dropLimit && StageHandler.platformHole)))
 							{
 								holeMode = true;
 							}
@@ -499,7 +499,7 @@ public class PlatformHandler : MonoBehaviour
 		{
 			// Retires the segment only when the camera is behind its local x. Otherwise leaving
 			// view is ignored.
-			if (!(camTransform.position.x >= objectTransform.localPosition.x))
+			if (camTransform.position.x < objectTransform.localPosition.x)
 			{
 				this.platformState = PlatformHandler.DEAD;
 				objectParentTransform.gameObject.SetActive(false);

@@ -302,7 +302,7 @@ public class PlayerShotHandler : MonoBehaviour
             childTransform.Rotate(ROTATE_SPEED * xRotAcc * deltaTime, 0f, 0f);
             // The scale is snapped to scaleToReach so the last growth step cannot overshoot. At 6
             // per second from zero, 0.35 is reached in about 0.06 s.
-            if (!(childTransform.localScale.x < scaleToReach))
+            if (childTransform.localScale.x >= scaleToReach)
             {
                 tmpVec.x = (tmpVec.y = (tmpVec.z = scaleToReach));
                 childTransform.localScale = tmpVec;
@@ -322,7 +322,7 @@ public class PlayerShotHandler : MonoBehaviour
                     objectTransform.position = position;
                     // Range is measured on x from the player's current position, so it follows the
                     // player as they move.
-                    if (!(Mathf.Abs(objectTransform.position.x - PlayerHandler.objectTransform.position.x) < maxRange))
+                    if (Mathf.Abs(objectTransform.position.x - PlayerHandler.objectTransform.position.x) >= maxRange)
                     {
                         if (boomerangEffect)
                         {
@@ -349,7 +349,7 @@ public class PlayerShotHandler : MonoBehaviour
                     childTransform.Rotate(ROTATE_SPEED * xRotAcc * deltaTime, 0f, 0f);
                     // The shot dies within 1 unit of the player on x, or once it is level with or
                     // past the player, so an overshoot still ends the flight.
-                    if (Mathf.Abs(objectTransform.position.x - PlayerHandler.objectTransform.position.x) <= 1f || !(objectTransform.position.x < PlayerHandler.objectTransform.position.x))
+                    if (Mathf.Abs(objectTransform.position.x - PlayerHandler.objectTransform.position.x) <= 1f || objectTransform.position.x >= PlayerHandler.objectTransform.position.x)
                     {
                         state = DEAD;
                     }
@@ -367,7 +367,7 @@ public class PlayerShotHandler : MonoBehaviour
                     objectTransform.position = objectTransform.position + toPlayerVec * speed * deltaTime;
                     xRotAcc = Mathf.Clamp(xRotAcc + 3f * deltaTime, 0f, 1.5f);
                     childTransform.Rotate(ROTATE_SPEED * xRotAcc * deltaTime, 0f, 0f);
-                    if (Mathf.Abs(objectTransform.position.x - PlayerHandler.objectTransform.position.x) <= 1f || !(objectTransform.position.x < PlayerHandler.objectTransform.position.x))
+                    if (Mathf.Abs(objectTransform.position.x - PlayerHandler.objectTransform.position.x) <= 1f || objectTransform.position.x >= PlayerHandler.objectTransform.position.x)
                     {
                         state = DEAD;
                     }
@@ -398,7 +398,7 @@ public class PlayerShotHandler : MonoBehaviour
                         // and drops the target, so normalizing a very short vector cannot make it
                         // jitter. The seeker state stays TARGET_FOUND, and the null check above
                         // then restarts the search.
-                        if (!(dirVec.magnitude > 0.1f))
+                        if (dirVec.magnitude <= 0.1f)
                         {
                             dirVec.x = -1f;
                             dirVec.y = 0f;
@@ -412,7 +412,7 @@ public class PlayerShotHandler : MonoBehaviour
                 childTransform.Rotate(ROTATE_SPEED * xRotAcc * deltaTime, 0f, 0f);
                 // The range check also runs during the return flight, but it only sets
                 // REACH_PLAYER again, which changes nothing.
-                if (!(Mathf.Abs(objectTransform.position.x - PlayerHandler.objectTransform.position.x) < maxRange))
+                if (Mathf.Abs(objectTransform.position.x - PlayerHandler.objectTransform.position.x) >= maxRange)
                 {
                     if (boomerangEffect)
                     {
@@ -432,7 +432,7 @@ public class PlayerShotHandler : MonoBehaviour
             {
                 objectTransform.collider.enabled = false;
             }
-            if (!(childTransform.localScale.x <= 0f))
+            if (childTransform.localScale.x > 0f)
             {
                 tmpVec.x = childTransform.localScale.x - deltaTime * BASE_SCALE_SPEED_2;
                 tmpVec.y = (tmpVec.z = tmpVec.x);
@@ -440,23 +440,23 @@ public class PlayerShotHandler : MonoBehaviour
             }
             // The shrink step can go below zero, so the scale is clamped at 0 before the free
             // test.
-            if (!(childTransform.localScale.x >= 0f))
+            if (childTransform.localScale.x < 0f)
             {
                 tmpVec.x = (tmpVec.y = (tmpVec.z = 0f));
                 childTransform.localScale = tmpVec;
             }
-            if (!(trailRenderer.time <= 0f))
+            if (trailRenderer.time > 0f)
             {
                 trailRenderer.time = trailRenderer.time - 3f * deltaTime;
             }
-            if (!(trailRenderer.time >= 0f))
+            if (trailRenderer.time < 0f)
             {
                 trailRenderer.time = 0f;
             }
             // The shot is freed only when both the scale and the trail are at zero, so the trail
             // fades out on screen. The scale takes about 0.12 s from 0.35, and the trail takes
             // about 0.33 s from 1.
-            if (!(childTransform.localScale.x > 0f) && !(trailRenderer.time > 0f))
+            if (childTransform.localScale.x <= 0f && trailRenderer.time <= 0f)
             {
                 FreeElement();
             }

@@ -81,7 +81,7 @@ public class RagdollHandler : MonoBehaviour
             ragdollTimer += deltaTime;
             // The game starts ENEMY_RAGDOLL_TTL seconds after the figure lands; deactivating the
             // object stops this from running again.
-            if (!(ragdollTimer < ENEMY_RAGDOLL_TTL))
+            if (ragdollTimer >= ENEMY_RAGDOLL_TTL)
             {
                 smRenderer.enabled = false;
                 if (fxSmokeCreated)

@@ -217,7 +217,7 @@ public class ScoreHandler : MonoBehaviour
             }
             // The combo closes once HIT_MIN_TIME passes with no new hit. Only combos of 2 or more
             // hits count toward maxComboCount.
-            if (!(ScoreHandler.comboTimer < ScoreHandler.HIT_MIN_TIME) && ScoreHandler.currentHitComboCount > 0)
+            if (ScoreHandler.comboTimer >= ScoreHandler.HIT_MIN_TIME && ScoreHandler.currentHitComboCount > 0)
             {
                 if (ScoreHandler.currentHitComboCount > 1)
                 {
@@ -273,7 +273,7 @@ public class ScoreHandler : MonoBehaviour
                 // The combo shrinks at 2 units a second. From 2.25 down to 1.5 takes about 0.375
                 // s, after which it snaps to START scale and starts to fade.
                 ScoreHandler.textComboTransform.localScale -= new Vector3(dt * 2, dt * 2, 0);
-                if (!(ScoreHandler.textComboTransform.localScale.x >= ScoreHandler.START_X_SCALE))
+                if (ScoreHandler.textComboTransform.localScale.x < ScoreHandler.START_X_SCALE)
                 {
                     ScoreHandler.textComboState = ScoreHandler.FADE;
                     ScoreHandler.textComboTransform.localScale = new Vector3(ScoreHandler.START_X_SCALE, ScoreHandler.START_Y_SCALE, 1f);
@@ -290,13 +290,13 @@ public class ScoreHandler : MonoBehaviour
                 ScoreHandler.textComboRenderer.material.color = color;
                 // Scale is clamped at zero, so a large step cannot leave a negative, mirrored
                 // scale.
-                if (!(ScoreHandler.textComboTransform.localScale.x >= 0))
+                if (ScoreHandler.textComboTransform.localScale.x < 0)
                 {
                     ScoreHandler.textComboTransform.localScale = Vector3.zero;
                 }
-                if (!(ScoreHandler.textComboTransform.localScale.x > 0))
+                if (ScoreHandler.textComboTransform.localScale.x <= 0)
                 {
-                    if (!(ScoreHandler.textComboTransform.localScale.y > 0))
+                    if (ScoreHandler.textComboTransform.localScale.y <= 0)
                     {
                         ScoreHandler.showComboStat = false;
                         ScoreHandler.textComboState = ScoreHandler.IDLE;
@@ -320,7 +320,7 @@ public class ScoreHandler : MonoBehaviour
                 // below START, so they skip SCALE_DOWN and go to FADE on the next frame.
                 ScoreHandler.textCoinsTransform.localScale -= new Vector3(dt, dt, 0);
                 this.eCoinTransform.localScale -= new Vector3(dt, dt, 0);
-                if (!(ScoreHandler.textCoinsTransform.localScale.x >= ScoreHandler.START_X_SCALE))
+                if (ScoreHandler.textCoinsTransform.localScale.x < ScoreHandler.START_X_SCALE)
                 {
                     ScoreHandler.textCoinsState = ScoreHandler.FADE;
                     ScoreHandler.textCoinsTransform.localScale = new Vector3(ScoreHandler.START_X_SCALE, ScoreHandler.START_Y_SCALE, 1f);
@@ -330,14 +330,14 @@ public class ScoreHandler : MonoBehaviour
             {
                 ScoreHandler.textCoinsTransform.localScale -= new Vector3(dt, dt, 0);
                 this.eCoinTransform.localScale -= new Vector3(dt, dt, 0);
-                if (!(ScoreHandler.textCoinsTransform.localScale.x >= 0))
+                if (ScoreHandler.textCoinsTransform.localScale.x < 0)
                 {
                     ScoreHandler.textCoinsTransform.localScale = Vector3.zero;
                     this.eCoinTransform.localScale = Vector3.zero;
                 }
-                if (!(ScoreHandler.textCoinsTransform.localScale.x > 0))
+                if (ScoreHandler.textCoinsTransform.localScale.x <= 0)
                 {
-                    if (!(ScoreHandler.textCoinsTransform.localScale.y > 0))
+                    if (ScoreHandler.textCoinsTransform.localScale.y <= 0)
                     {
                         ScoreHandler.showCoinsStat = false;
                         ScoreHandler.textCoinsState = ScoreHandler.IDLE;
@@ -359,7 +359,7 @@ public class ScoreHandler : MonoBehaviour
             if (ScoreHandler.textScoreState == ScoreHandler.SCALE_DOWN)
             {
                 ScoreHandler.textScoreTransform.localScale -= new Vector3(dt, dt, 0);
-                if (!(ScoreHandler.textScoreTransform.localScale.x >= ScoreHandler.START_X_SCALE))
+                if (ScoreHandler.textScoreTransform.localScale.x < ScoreHandler.START_X_SCALE)
                 {
                     ScoreHandler.textScoreState = ScoreHandler.FADE;
                     ScoreHandler.textScoreTransform.localScale = new Vector3(ScoreHandler.START_X_SCALE, ScoreHandler.START_Y_SCALE, 1f);
@@ -370,7 +370,7 @@ public class ScoreHandler : MonoBehaviour
                 ScoreHandler.textScoreTransform.localScale -= new Vector3(dt, dt, 0);
                 // While the label is still shrinking and visible, the method returns here and
                 // skips the rest of Update. This stays safe only while this block is the last one.
-                if ((!(ScoreHandler.textScoreTransform.localScale.x <= 0) || !(ScoreHandler.textScoreTransform.localScale.y <= 0)) && ScoreHandler.textScoreRenderer.isVisible)
+                if ((ScoreHandler.textScoreTransform.localScale.x > 0 || ScoreHandler.textScoreTransform.localScale.y > 0) && ScoreHandler.textScoreRenderer.isVisible)
                 {
                     return;
                 }
