@@ -411,14 +411,14 @@ public class LoopHandler : MonoBehaviour
                 gameGfxQuality = 0;
             }
         } else if (devicePlatform == PLATFORM_ANDROID || devicePlatform == PLATFORM_DESKTOP){
-            float height;
-            float width;
+            float widthInches;
+            float heightInches;
             if (Screen.dpi <= 0){
                 isTablet = false;
             } else {
-                height = xWidth/Screen.dpi;
-                width = yHeight/Screen.dpi;
-                double diagonalInches = Mathf.Sqrt(Mathf.Pow(height, 2) + Mathf.Pow(width, 2));
+                widthInches = xWidth/Screen.dpi;
+                heightInches = yHeight/Screen.dpi;
+                double diagonalInches = Mathf.Sqrt(Mathf.Pow(widthInches, 2) + Mathf.Pow(heightInches, 2));
                 if (diagonalInches > 6){
                     isTablet = true;
                 }
@@ -569,10 +569,10 @@ public class LoopHandler : MonoBehaviour
         bool buttonActionAttackTouched = false;
 
         if (devicePlatform == PLATFORM_IOS || devicePlatform == PLATFORM_ANDROID){
-            int touchCount = 0;
-            while (touchCount < Input.touches.Length){
-            	ray = mainCamera.ScreenPointToRay(Input.touches[touchCount].position);
-                if (Input.touches[touchCount].phase == TouchPhase.Began){
+            int touchIndex = 0;
+            while (touchIndex < Input.touches.Length){
+            	ray = mainCamera.ScreenPointToRay(Input.touches[touchIndex].position);
+                if (Input.touches[touchIndex].phase == TouchPhase.Began){
                     touchBegan = true;
                     if (loopMainState == SPLASH_STATE){
                         if (buttonGPlusCloseCollider.Raycast(ray, out hit, 20.0f)){
@@ -632,13 +632,13 @@ public class LoopHandler : MonoBehaviour
                             buttonSaveMeTouched = true;
                         }
                     }
-                } else if (Input.touches[touchCount].phase == TouchPhase.Moved || Input.touches[touchCount].phase == TouchPhase.Stationary){
+                } else if (Input.touches[touchIndex].phase == TouchPhase.Moved || Input.touches[touchIndex].phase == TouchPhase.Stationary){
                     touchMoved = true;
                     if (loopMainState == LoopHandler.PLAY_STATE){
 
                     }
                 }
-                touchCount++;
+                touchIndex++;
             }
         } else if (devicePlatform == PLATFORM_DESKTOP){
             if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1)){
@@ -781,9 +781,8 @@ public class LoopHandler : MonoBehaviour
                 c.a = bgBlackRenderer.material.color.a - delta;
                 bgBlackRenderer.material.color = c;
                 if (bgBlackRenderer.material.color.a <= 0){
-                    float l = 0;
                     Color c2 = bgBlackRenderer.material.color;
-                    c2.a = l;
+                    c2.a = 0;
                     bgBlackRenderer.material.color = c2;
 
                     if (loopPrevState == LoopHandler.CREDITS_STATE){
@@ -919,9 +918,8 @@ public class LoopHandler : MonoBehaviour
                         }
                         mainScreenTransitionScript.Clear();
                         mainScreenTransitionScript.gameObject.SetActive(false);
-                        float l = 1;
                         Color c2 = bgBlackRenderer.material.color;
-                        c2.a = l;
+                        c2.a = 1;
                         bgBlackRenderer.material.color = c2;
                         UnloadMenuAssets();
                         CleanUp();
@@ -1044,10 +1042,9 @@ public class LoopHandler : MonoBehaviour
                     textPlayScore.text = ""+ScoreHandler.currentScore+" pts";
                     textPlayDist.text = ""+ScoreHandler.distTraveled+" m";
                     textPlayerLevel.text = "Pow-Lv."+(PlayerHandler.level+1);
-                    float l1 = 0f;
-                    Vector3 v1 = energyBarForegroundTransform.localScale;
-                    v1.x = l1;
-                    energyBarForegroundTransform.localScale = v1;
+                    Vector3 barScale = energyBarForegroundTransform.localScale;
+                    barScale.x = 0f;
+                    energyBarForegroundTransform.localScale = barScale;
                     if (loopPrevState == LoopHandler.MAIN_STATE){
                         AudioManager.PlayMusic(AudioManager.INGAME_MUSIC);
                     }
@@ -1099,9 +1096,8 @@ public class LoopHandler : MonoBehaviour
                             if (bgBlackRenderer.material.color.a <= 0){
                                 needInGameFadeIn = false;
                                 bgBlackRenderer.enabled = false;
-                                float l = 0;
                                 Color c2 = bgBlackRenderer.material.color;
-                                c2.a = l;
+                                c2.a = 0;
                                 bgBlackRenderer.material.color = c2;
                                 ActivateUI();
                             }
@@ -1152,9 +1148,8 @@ public class LoopHandler : MonoBehaviour
                                         energyBarForegroundTransform.gameObject.SetActive(true);
                                         energyBarBackgroundRenderer.gameObject.SetActive(true);
                                         bgBlackRenderer.enabled = false;
-                                        float l = 0;
                                         Color c = bgBlackRenderer.material.color;
-                                        c.a = l;
+                                        c.a = 0;
                                         bgBlackRenderer.material.color = c;
                                     } else{
                                         currentHowToPlayState = NONE;
@@ -1196,9 +1191,8 @@ public class LoopHandler : MonoBehaviour
                                 energyBarForegroundTransform.gameObject.SetActive(false);
                                 energyBarBackgroundRenderer.gameObject.SetActive(false);
                                 bgBlackRenderer.enabled = true;
-                                float l = 0.50f;
                                 Color c = bgBlackRenderer.material.color;
-                                c.a = l;
+                                c.a = 0.50f;
                                 bgBlackRenderer.material.color = c;
                             } else{
                                 buttonResume02Renderer.transform.localScale = new Vector3(4.0f + Mathf.Sin(Time.time * 10) * 0.5f,
@@ -1271,7 +1265,7 @@ public class LoopHandler : MonoBehaviour
 
                             if (needSpecialBonus){
                                 needSpecialBonus = false;
-                                bool textFlag = true;
+                                bool showBonusText = true;
                                 bool autoRemoveScythe = false;
                                 int bonusTypeDice = UnityEngine.Random.Range(1, 101);
                                 int rareSpecialBonus, ultraRareSpecialBonus;
@@ -1281,7 +1275,7 @@ public class LoopHandler : MonoBehaviour
                                 rareItemBonus = LevelsConfigurator.CROW_PROB + ultraRareSpecialBonus;
                                 epicBonus = LevelsConfigurator.SCYTHE_RED_PROB + rareItemBonus;
                                 legendaryBonus = LevelsConfigurator.SCYTHE_BLUE_PROB + epicBonus;
-                                int bonus4 = LevelsConfigurator.SCYTHE_MAGENTA_PROB + legendaryBonus;
+                                int magentaScytheBonus = LevelsConfigurator.SCYTHE_MAGENTA_PROB + legendaryBonus;
                                 if (bonusTypeDice > 0 && bonusTypeDice <= rareSpecialBonus){
                                     textNewSpecialBonus.text = "You got a Star!";
                                     PlayerHandler.enableInvincibility = true;
@@ -1308,16 +1302,16 @@ public class LoopHandler : MonoBehaviour
                                     PlayerHandler.currentScytheShoots = PlayerHandler.MAX_BLUE_SCYTHE_SHOOTS;
                                     PlayerHandler.scytheChangeMat = true;
                                 }
-                                else if (bonusTypeDice > legendaryBonus && bonusTypeDice <= bonus4){
+                                else if (bonusTypeDice > legendaryBonus && bonusTypeDice <= magentaScytheBonus){
                                     textNewSpecialBonus.text = "You got a Violet-Scythe!";
                                     PlayerHandler.scytheTypeEnabled = PlayerHandler.SCYTHE_MAGENTA;
                                     PlayerHandler.currentScytheShoots = PlayerHandler.MAX_MAGENTA_SCYTHE_SHOOTS;
                                     PlayerHandler.scytheChangeMat = true;
                                 }
                                 else{
-                                    textFlag = false;
+                                    showBonusText = false;
                                 }
-                                if (textFlag){
+                                if (showBonusText){
                                     textNewSpecialBonusScript.Init(SimpleTextHandler.START_FADE_IN);
                                 }
 
@@ -1377,10 +1371,9 @@ public class LoopHandler : MonoBehaviour
                             if (newScale > 1.25f){
                                 newScale = 1.25f;
                             }
-                            float l1 = newScale;
-                            Vector3 v1 = energyBarForegroundTransform.localScale;
-                            v1.x = l1;
-                            energyBarForegroundTransform.localScale = v1;
+                            Vector3 barScale = energyBarForegroundTransform.localScale;
+                            barScale.x = newScale;
+                            energyBarForegroundTransform.localScale = barScale;
 
                             if (missionsGlobalStatus[0] == 0 && ScoreHandler.distTraveled >= 200){
                                 missionsGlobalStatus[0] = 1;
@@ -1439,9 +1432,8 @@ public class LoopHandler : MonoBehaviour
             if (loopSubState == LoopHandler.ENTER_STATE){
                 ActivateUI();
                 bgBlackRenderer.enabled = true;
-                float l = 0.50f;
                 Color c = bgBlackRenderer.material.color;
-                c.a = l;
+                c.a = 0.50f;
                 bgBlackRenderer.material.color = c;
                 textPauseScript.Init(SimpleTextHandler.START_FADE_IN);
                 pauseScreenTransitionScript.Init(ScreenTransition.START_FADE_IN, 5.00f, 1.10f);
@@ -1480,9 +1472,8 @@ public class LoopHandler : MonoBehaviour
                         gameInPause = false;
                         needGamePauseState = false;
                         bgBlackRenderer.enabled = false;
-                        float l = 0;
                         Color c = bgBlackRenderer.material.color;
-                        c.a = l;
+                        c.a = 0;
                         bgBlackRenderer.material.color = c;
                         stageScript.CleanUpScene();
 
@@ -1509,9 +1500,8 @@ public class LoopHandler : MonoBehaviour
                         pauseScreenTransitionScript.transform.parent.gameObject.SetActive(false);
                         gameInPause = false;
                         needGamePauseState = false;
-                        float l = 1;
                         Color c2 = bgBlackRenderer.material.color;
-                        c2.a = l;
+                        c2.a = 1;
                         bgBlackRenderer.material.color = c2;
 
                         stageScript.ClearFinal();
@@ -1545,9 +1535,8 @@ public class LoopHandler : MonoBehaviour
                 textStatDistTraveled.text = "Distance: "+ScoreHandler.distTraveled+" m";
                 textStatTotalScore.text = "Score: "+(ScoreHandler.currentScore + (ScoreHandler.distTraveled*2))+" pts";
                 bgBlackRenderer.enabled = true;
-                float l = 0.50f;
                 Color c = bgBlackRenderer.material.color;
-                c.a = l;
+                c.a = 0.50f;
                 bgBlackRenderer.material.color = c;
                 angleRot1 = 0;
                 if (continueRemaining == 0 || PlayerHandler.state != PlayerHandler.DEAD){
@@ -1559,10 +1548,9 @@ public class LoopHandler : MonoBehaviour
                     textGameOver.text = "Continue?";
                     textGameOverScript.Init(SimpleTextHandler.START_FADE_IN);
                     gameoverScreenTransitionScript.SetStartPos(1);
-                    float l1 = 11.25f;
-                    Vector3 v1 = saveTimeBarTransform.localScale;
-                    v1.x = l1;
-                    saveTimeBarTransform.localScale = v1;
+                    Vector3 barScale = saveTimeBarTransform.localScale;
+                    barScale.x = 11.25f;
+                    saveTimeBarTransform.localScale = barScale;
                     saveMeUITransform.gameObject.SetActive(true);
                     (saveMeUITransform.GetComponent(typeof(BounceEffect)) as BounceEffect).Init();
                     if  (adsRemoved){
@@ -1638,20 +1626,17 @@ public class LoopHandler : MonoBehaviour
                 if (textGameOverScript.state == SimpleTextHandler.DONE && !safeSavePause){
                     if (saveMeUITransform.gameObject.activeSelf){
                         if (saveMeForAction != NONE){
-                            float l = saveTimeBarTransform.localScale.x - delta*1.5f;
                             Vector3 v = saveTimeBarTransform.localScale;
-                            v.x = l;
+                            v.x -= delta*1.5f;
                             saveTimeBarTransform.localScale = v;
                         } else{
-                            float l = saveTimeBarTransform.localScale.x - delta*3.0f;
                             Vector3 v = saveTimeBarTransform.localScale;
-                            v.x = l;
+                            v.x -= delta*3.0f;
                             saveTimeBarTransform.localScale = v;
                         }
                         if (saveTimeBarTransform.localScale.x <= 0){
-                            float l = 0;
                             Vector3 v = saveTimeBarTransform.localScale;
-                            v.x = l;
+                            v.x = 0;
                             saveTimeBarTransform.localScale = v;
                             saveMeUITransform.gameObject.SetActive(false);
                             textGameOver.text = "You are Dead!";
@@ -1690,9 +1675,8 @@ public class LoopHandler : MonoBehaviour
                         }
                         gameInPause = false;
                         needGameOverState = false;
-                        float l = 1;
                         Color c2 = bgBlackRenderer.material.color;
-                        c2.a = l;
+                        c2.a = 1;
                         bgBlackRenderer.material.color = c2;
                         if (!isPlayerSaved){
                             stageScript.ClearFinal();
@@ -1733,9 +1717,8 @@ public class LoopHandler : MonoBehaviour
                         gameoverScreenTransitionScript.transform.parent.gameObject.SetActive(false);
                         gameInPause = false;
                         needGameOverState = false;
-                        float l = 1;
                         Color c2 = bgBlackRenderer.material.color;
-                        c2.a = l;
+                        c2.a = 1;
                         bgBlackRenderer.material.color = c2;
 
                         stageScript.ClearFinal();
@@ -1852,8 +1835,8 @@ public class LoopHandler : MonoBehaviour
                 }
 
                 if (devicePlatform == PLATFORM_ANDROID){
-                   gplayControllerTex = (Resources.Load("UI/UserInterface_Menu/pg") as Texture) as Texture2D;
-                   gplaySignInTex = (Resources.Load("UI/UserInterface_Menu/g+") as Texture) as Texture2D;
+                   gplayControllerTex = Resources.Load("UI/UserInterface_Menu/pg") as Texture2D;
+                   gplaySignInTex = Resources.Load("UI/UserInterface_Menu/g+") as Texture2D;
                     if (renderer.sharedMaterial.name == "button_social_gaming"){
                         renderer.sharedMaterial.mainTexture = gplaySignInTex;
                     } else if (renderer.sharedMaterial.name == "button_quit"){
@@ -1897,9 +1880,9 @@ public class LoopHandler : MonoBehaviour
     /// </summary>
     void LoadInGameAssets()
     {
-        scytheRedTex = (Resources.Load("UI/UserInterface_InGame/scythe_red_icon") as Texture) as Texture2D;
-        scytheBlueTex = (Resources.Load("UI/UserInterface_InGame/scythe_blue_icon") as Texture) as Texture2D;
-        scytheMagentaTex = (Resources.Load("UI/UserInterface_InGame/scythe_magenta_icon") as Texture) as Texture2D;
+        scytheRedTex = Resources.Load("UI/UserInterface_InGame/scythe_red_icon") as Texture2D;
+        scytheBlueTex = Resources.Load("UI/UserInterface_InGame/scythe_blue_icon") as Texture2D;
+        scytheMagentaTex = Resources.Load("UI/UserInterface_InGame/scythe_magenta_icon") as Texture2D;
 
         Component[] children = null;
         Renderer renderer = null;
