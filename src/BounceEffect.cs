@@ -79,9 +79,9 @@ public class BounceEffect : MonoBehaviour
 	public void Init(int bounce, float maxScale, Vector3 pos)
 	{
 		Init(bounce, maxScale);
-		Vector3 temp = objectTransform.position;
-        temp.x = pos.x;
-		objectTransform.position = temp;
+		Vector3 position = objectTransform.position;
+        position.x = pos.x;
+		objectTransform.position = position;
 	}
 	
 	public void Update()
@@ -116,15 +116,15 @@ public class BounceEffect : MonoBehaviour
 			// The phase starts at 1.5π, where cos is 0, so the scale starts at the default. The
 			// abs() then makes every lobe an outward bulge, shrinking linearly to nothing at t =
 			// 1. Example: MAX_SCALE 4 at t = 0.125 adds about 3.5 to x and y.
-			float time_unit = (P1_BOUNCE * t) + P2_BOUNCE;
-			float multi_time = Mathf.Cos(time_unit);
-			multi_time *= MAX_SCALE * (1.0f-t);
+			float phase = (P1_BOUNCE * t) + P2_BOUNCE;
+			float scaleOffset = Mathf.Cos(phase);
+			scaleOffset *= MAX_SCALE * (1.0f-t);
 			
-			if(multi_time < 0)
-				multi_time = -multi_time;
+			if(scaleOffset < 0)
+				scaleOffset = -scaleOffset;
 			
-			tmpVec.x = multi_time + defaultScale.x;
-			tmpVec.y = multi_time + defaultScale.y;
+			tmpVec.x = scaleOffset + defaultScale.x;
+			tmpVec.y = scaleOffset + defaultScale.y;
 			// Only x and y bounce; z keeps its default so flat UI elements are not stretched in
 			// depth.
 			tmpVec.z = defaultScale.z;

@@ -123,7 +123,7 @@ public class CrowHandler:MonoBehaviour {
  }
  
  public void  Update (){
-  // Frozen animation while paused; line 124 brings it back to at least double speed on resume.
+  // Frozen animation while paused; the check below brings it back to at least double speed on resume.
   if(LoopHandler.gameInPause) {
    crowAnimator.speed = 0;
    return;
@@ -137,7 +137,7 @@ public class CrowHandler:MonoBehaviour {
   if(dTime > 0.0625f) dTime = 0.0625f;
   
   Vector3 vec = Vector3.zero;
-  float vecf = 0.0f;
+  float step = 0.0f;
   
   if(state == BORN) {
    // Grows 2.5 per second, so it reaches 0.65 after about 0.26 s and switches to LIVE.
@@ -159,12 +159,12 @@ public class CrowHandler:MonoBehaviour {
      moveDirection = tmpVec - objectTransform.position;
           
      // During birth the approach is slow: 7 * 0.1 = 0.7 units/s, against 14 units/s once LIVE.
-     vecf = SPEED*0.1f*dTime;
+     step = SPEED*0.1f*dTime;
      
      // Arrival is when the remaining distance is shorter than one frame's step. From then on the
      // crow sticks to the player.
-     if(moveDirection.sqrMagnitude >= vecf*vecf) {
-      moveDirection = moveDirection.normalized * vecf;
+     if(moveDirection.sqrMagnitude >= step*step) {
+      moveDirection = moveDirection.normalized * step;
       objectTransform.position += moveDirection;
      }
      //condition to get inside the player's ring
@@ -183,10 +183,10 @@ public class CrowHandler:MonoBehaviour {
      // This smooths the 2-unit zoom shift.
      moveDirection.z = tmpVec.z - objectTransform.position.z;
           
-     vecf = SPEED*2.0f*dTime;
+     step = SPEED*2.0f*dTime;
      
-     if(Mathf.Abs(moveDirection.z) >= vecf) {
-      moveDirection.z = Mathf.Sign(moveDirection.z) * vecf;
+     if(Mathf.Abs(moveDirection.z) >= step) {
+      moveDirection.z = Mathf.Sign(moveDirection.z) * step;
       tmpVec.z = objectTransform.position.z + moveDirection.z;
      }
      
@@ -210,12 +210,12 @@ public class CrowHandler:MonoBehaviour {
   
      moveDirection = vec - objectTransform.position;
     
-     vecf = SPEED*2.0f*dTime;
+     step = SPEED*2.0f*dTime;
      
      // Within one step of the target, the obstacle is set DEAD with its timer reset and its
      // collider off. The target is then cleared, and the next frame's null check sends the seeker
      // back to searching.
-     if(moveDirection.sqrMagnitude < vecf*vecf) {
+     if(moveDirection.sqrMagnitude < step*step) {
       //explode the seeked obstacle
       seekerScript.eh.state = DEAD;
       seekerScript.eh.timer = 0;
@@ -227,7 +227,7 @@ public class CrowHandler:MonoBehaviour {
       seekerScript.eh = null;
      }
      
-     moveDirection = moveDirection.normalized * vecf;
+     moveDirection = moveDirection.normalized * step;
      
      objectTransform.position += moveDirection;
     }
@@ -255,10 +255,10 @@ public class CrowHandler:MonoBehaviour {
      
      moveDirection = tmpVec - objectTransform.position;
           
-     vecf = SPEED*2.0f*dTime;
+     step = SPEED*2.0f*dTime;
      
-     if(moveDirection.sqrMagnitude >= vecf*vecf) {
-      moveDirection = moveDirection.normalized * vecf;
+     if(moveDirection.sqrMagnitude >= step*step) {
+      moveDirection = moveDirection.normalized * step;
       objectTransform.position += moveDirection;
      }
      //condition to get inside the player's ring
@@ -275,10 +275,10 @@ public class CrowHandler:MonoBehaviour {
      
      moveDirection.z = tmpVec.z - objectTransform.position.z;
           
-     vecf = SPEED*2.0f*dTime;
+     step = SPEED*2.0f*dTime;
      
-     if(Mathf.Abs(moveDirection.z) >= vecf) {
-      moveDirection.z = Mathf.Sign(moveDirection.z) * vecf;
+     if(Mathf.Abs(moveDirection.z) >= step) {
+      moveDirection.z = Mathf.Sign(moveDirection.z) * step;
       tmpVec.z = objectTransform.position.z + moveDirection.z;
      }
      
@@ -311,9 +311,9 @@ public class CrowHandler:MonoBehaviour {
 
      moveDirection = vec - objectTransform.position;
     
-     vecf = SPEED*2.0f*dTime;
+     step = SPEED*2.0f*dTime;
      
-     if(moveDirection.sqrMagnitude < vecf*vecf) {
+     if(moveDirection.sqrMagnitude < step*step) {
       //explode the seeked obstacle
       seekerScript.eh.state = DEAD;
       seekerScript.eh.timer = 0;
@@ -325,7 +325,7 @@ public class CrowHandler:MonoBehaviour {
       seekerScript.eh = null;
      }
      
-     moveDirection = moveDirection.normalized * vecf;
+     moveDirection = moveDirection.normalized * step;
      
      objectTransform.position += moveDirection;
     }
@@ -343,9 +343,8 @@ public class CrowHandler:MonoBehaviour {
   else if(state == DEAD) {
    // Rises at 7 units/s. At y >= 15 it returns to NONE and clears enableCrow, so the next
    // InitElement does a full respawn.
-   float y = objectTransform.position.y + SPEED*dTime;
    Vector3 vecTmp = objectTransform.position;
-   vecTmp.y = y;
+   vecTmp.y = objectTransform.position.y + SPEED*dTime;
    objectTransform.position = vecTmp;
    
    if(objectTransform.position.y >= 15.0f) {

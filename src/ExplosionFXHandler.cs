@@ -58,28 +58,26 @@ public class ExplosionFXHandler : MonoBehaviour
 				scaleVec.x = scaleVec.x + (deltaTime * 16.0f);
 				objectTransform.localScale = scaleVec;
 
-				float y = objectTransform.localScale.x;
+				float size = objectTransform.localScale.x;
 				scaleVec = objectTransform.localScale;
-				scaleVec.z = y;
-				scaleVec.y = y;
+				scaleVec.z = size;
+				scaleVec.y = size;
 				objectTransform.localScale = scaleVec;
 
 				// The alpha rises 2.5 per second while growing and is clamped to [0, 1].
 				colorExplosion.a = Mathf.Clamp(colorExplosion.a + (2.5f * deltaTime), 0, 1);
 				objectRenderer.material.SetColor("_TintColor", colorExplosion);
 			
-				var tmpOffSetY = objectRenderer.material.mainTextureOffset.y + (deltaTime * 3);
 				Vector2 offSet = objectRenderer.material.mainTextureOffset;
-				offSet.y = tmpOffSetY;
+				offSet.y = offSet.y + (deltaTime * 3);
 				objectRenderer.material.mainTextureOffset = offSet;
 				
 				// Wraps the scrolling texture offset back into [0, 1] so it never drifts to large
 				// values.
 				if(objectRenderer.material.mainTextureOffset.y > 1)
 				{
-					var tmpOffSetYNormalized = objectRenderer.material.mainTextureOffset.y - 1;
 					offSet = objectRenderer.material.mainTextureOffset;
-					offSet.y = tmpOffSetYNormalized;
+					offSet.y = offSet.y - 1;
 					objectRenderer.material.mainTextureOffset = offSet;
 				}
 			}
@@ -110,25 +108,23 @@ public class ExplosionFXHandler : MonoBehaviour
 				scaleVec.x = tmpScale;
 				objectTransform.localScale = scaleVec;
 
-				float y = objectTransform.localScale.x;
+				float size = objectTransform.localScale.x;
 				scaleVec = objectTransform.localScale;
-				scaleVec.z = y;
-				scaleVec.y = y;
+				scaleVec.z = size;
+				scaleVec.y = size;
 				objectTransform.localScale = scaleVec;
 
 				colorExplosion.a = colorExplosion.a - (2.5f * deltaTime);
 				objectRenderer.material.SetColor("_TintColor", colorExplosion);
 			
-				var tmpOffSetY = objectRenderer.material.mainTextureOffset.y + (deltaTime * 3);
 				Vector2 offSet = objectRenderer.material.mainTextureOffset;
-				offSet.y = tmpOffSetY;
+				offSet.y = offSet.y + (deltaTime * 3);
 				objectRenderer.material.mainTextureOffset = offSet;
 				
 				if(objectRenderer.material.mainTextureOffset.y > 1)
 				{
-					var tmpOffSetYNormalized = objectRenderer.material.mainTextureOffset.y - 1;
 					offSet = objectRenderer.material.mainTextureOffset;
-					offSet.y = tmpOffSetYNormalized;
+					offSet.y = offSet.y - 1;
 					objectRenderer.material.mainTextureOffset = offSet;
 				}
 			}

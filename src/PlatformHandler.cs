@@ -43,10 +43,9 @@ public class PlatformHandler : MonoBehaviour
 			camTransform = Camera.main.transform;
 		}
 		// Parks the segment far along x until Init is called for it.
-		int offScreen = 1000;
-		Vector3 v = objectTransform.localPosition;
-		v.x = offScreen;
-		objectTransform.localPosition = v;
+		Vector3 parkedPosition = objectTransform.localPosition;
+		parkedPosition.x = 1000;
+		objectTransform.localPosition = parkedPosition;
 	}
 	
 	/// <summary>

@@ -134,8 +134,8 @@ public class StageHandler : MonoBehaviour
 	/// gives 1.5 / 1.5 = 1.
 	/// </summary>
 	public virtual void AdjustUIToCurrentScreen() {
-		float num2 = LoopHandler.yHeight / LoopHandler.xWidth;
-		float scale = num2 / 1.5f;
+		float screenRatio = LoopHandler.yHeight / LoopHandler.xWidth;
+		float scale = screenRatio / 1.5f;
 	}
 
 	public virtual void LoadInGameAssets() {
@@ -191,8 +191,8 @@ public class StageHandler : MonoBehaviour
 	/// platforms, so these sizes cap how many can be live at once.
 	/// </summary>
 	public virtual void CreateStartScene() {
-		Transform transform3 = (Transform)Instantiate(this.startScenePrefab, this.startScenePrefab.position, this.startScenePrefab.rotation);
-		transform3.parent = this.objectTransform;
+		Transform startSceneTransform = (Transform)Instantiate(this.startScenePrefab, this.startScenePrefab.position, this.startScenePrefab.rotation);
+		startSceneTransform.parent = this.objectTransform;
 		this.bg01Transform.gameObject.SetActive(true);
 		this.bg02Renderer.gameObject.SetActive(true);
 		this.bgPlaneTransform.gameObject.SetActive(true);
@@ -215,8 +215,7 @@ public class StageHandler : MonoBehaviour
 			this.block30List[index] = (PlatformHandler)transform.GetComponentInChildren(typeof(PlatformHandler));
 			// Pooled pieces are parked at local x 1000, well away from the play area, until the
 			// generator places them.
-			int num3 = 1000;
-			this.block30List[index].transform.localPosition = new Vector3(num3,
+			this.block30List[index].transform.localPosition = new Vector3(1000,
 				this.block30List[index].transform.localPosition.y,
 				this.block30List[index].transform.localPosition.z);
 		}
@@ -227,8 +226,7 @@ public class StageHandler : MonoBehaviour
 			transform = (Transform)Instantiate(prefab, prefab.position, prefab.rotation);
 			transform.parent = this.objectTransform;
 			this.block15List[index] = (PlatformHandler)transform.GetComponentInChildren(typeof(PlatformHandler));
-			int num3 = 1000;
-			this.block15List[index].transform.localPosition = new Vector3(num3,
+			this.block15List[index].transform.localPosition = new Vector3(1000,
 				this.block15List[index].transform.localPosition.y,
 				this.block15List[index].transform.localPosition.z);
 		}
@@ -239,8 +237,7 @@ public class StageHandler : MonoBehaviour
 			transform = (Transform)Instantiate(prefab, prefab.position, prefab.rotation);
 			transform.parent = this.objectTransform;
 			this.platformFull10List[index] = (PlatformHandler)transform.GetComponentInChildren(typeof(PlatformHandler));
-			int num3 = 1000;
-			this.platformFull10List[index].transform.localPosition = new Vector3(num3,
+			this.platformFull10List[index].transform.localPosition = new Vector3(1000,
 				this.platformFull10List[index].transform.localPosition.y,
 				this.platformFull10List[index].transform.localPosition.z);
 		}
@@ -251,8 +248,7 @@ public class StageHandler : MonoBehaviour
 			transform = (Transform)Instantiate(prefab, prefab.position, prefab.rotation);
 			transform.parent = this.objectTransform;
 			this.platformFull5List[index] = (PlatformHandler)transform.GetComponentInChildren(typeof(PlatformHandler));
-			int num3 = 1000;
-			this.platformFull5List[index].transform.localPosition = new Vector3(num3,
+			this.platformFull5List[index].transform.localPosition = new Vector3(1000,
 				this.platformFull5List[index].transform.localPosition.y,
 				this.platformFull5List[index].transform.localPosition.z);
 		}
@@ -503,20 +499,20 @@ public class StageHandler : MonoBehaviour
 					transform.localPosition = new Vector3(lastPlatformPos.x - ((lastPlatformWidth.x * 0.5f) + transform.localScale.x * 0.5f),
 						transform.localPosition.y,
 						transform.localPosition.z);
-					int good = 0;
-					good = UnityEngine.Random.Range(1, 100 + 1);
-					int low01 = LevelsConfigurator.HIGH_HEIGHT_PLAT_PROB;
-					int low02 = LevelsConfigurator.LOW_HEIGHT_PLAT_PROB + low01;
+					int heightRoll = 0;
+					heightRoll = UnityEngine.Random.Range(1, 100 + 1);
+					int heightBand01 = LevelsConfigurator.HIGH_HEIGHT_PLAT_PROB;
+					int heightBand02 = LevelsConfigurator.LOW_HEIGHT_PLAT_PROB + heightBand01;
 					// The height bands are cumulative like the type bands. A roll past both keeps
 					// the y the prefab already had. platformDrop marks a step down from a higher
 					// platform.
-					if (good > 0 && good <= low01) {
+					if (heightRoll > 0 && heightRoll <= heightBand01) {
 						if (lastPlatformHeight > PLATFORM_Y_POS_ID02) platformDrop = true;
 						lastPlatformHeight = StageHandler.PLATFORM_Y_POS_ID02;
 						transform.localPosition = new Vector3(transform.localPosition.x,
 							PLATFORM_Y_POS_02,
 							transform.localPosition.z);
-					} else if (good > low01 && good <= low02) {
+					} else if (heightRoll > heightBand01 && heightRoll <= heightBand02) {
 						if (lastPlatformHeight > PLATFORM_Y_POS_ID01) platformDrop = true;
 						// PLATFORM_Y_POS_01 is never assigned here, so it stays 0.
 						lastPlatformHeight = StageHandler.PLATFORM_Y_POS_ID01;
@@ -524,26 +520,26 @@ public class StageHandler : MonoBehaviour
 							PLATFORM_Y_POS_01,
 							transform.localPosition.z);
 					}
-					int high = 0;
-					high = UnityEngine.Random.Range(1, 100 + 1);
-					int high01 = LevelsConfigurator.HIGH_DIST_PLAT_PROB;
-					int high02 = LevelsConfigurator.MID_DIST_PLAT_PROB + high01;
-					int high03 = LevelsConfigurator.LOW_DIST_PLAT_PROB + high02;
+					int distRoll = 0;
+					distRoll = UnityEngine.Random.Range(1, 100 + 1);
+					int distBand01 = LevelsConfigurator.HIGH_DIST_PLAT_PROB;
+					int distBand02 = LevelsConfigurator.MID_DIST_PLAT_PROB + distBand01;
+					int distBand03 = LevelsConfigurator.LOW_DIST_PLAT_PROB + distBand02;
 					// The high and mid gaps move the piece a further 5 or 2.5 units along the run
 					// and mark a hole. Continuing the example, a high gap gives -27.5 - 5 = -32.5.
-					if (high > 0 && high <= high01) {
+					if (distRoll > 0 && distRoll <= distBand01) {
 						transform.localPosition = new Vector3(transform.localPosition.x - PLATFORM_DIST_HIGH,
 							transform.localPosition.y,
 							transform.localPosition.z);
 						lastPlatformDist = (int)StageHandler.PLATFORM_DIST_HIGH;
 						platformHole = true;
-					} else if (high > high01 && high <= high02) {
+					} else if (distRoll > distBand01 && distRoll <= distBand02) {
 						transform.localPosition = new Vector3(transform.localPosition.x - PLATFORM_DIST_MID,
 							transform.localPosition.y,
 							transform.localPosition.z);
 						lastPlatformDist = (int)StageHandler.PLATFORM_DIST_MID;
 						platformHole = true;
-					} else if (high > high02 && high <= high03) {
+					} else if (distRoll > distBand02 && distRoll <= distBand03) {
 						// PLATFORM_DIST_LOW is never assigned here and stays 0, so this branch
 						// leaves the piece touching the previous one and marks no hole.
 						transform.localPosition = new Vector3(transform.localPosition.x + PLATFORM_DIST_LOW,

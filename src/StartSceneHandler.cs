@@ -48,9 +48,8 @@ public class StartSceneHandler : MonoBehaviour
 		{
 			if (!camPositioned)
 			{
-				float camX = 0.7f;
 				Vector3 camPosition = cameraTransform.position;
-				camPosition.x = camX;
+				camPosition.x = 0.7f;
 				cameraTransform.position = camPosition;
 				camPositioned = true;
 			}
