@@ -25,8 +25,8 @@ public class BounceEffect : MonoBehaviour
 	//Custom vars
 	public int BOUNCE = 2;
 	public float MAX_SCALE = 4.0f;
-	private float P1_BOUNCE = Mathf.PI * 2.0f;
-	private float P2_BOUNCE = Mathf.PI * 1.5f;
+	private float BOUNCE_FREQUENCY = Mathf.PI * 2.0f;
+	private float BOUNCE_PHASE = Mathf.PI * 1.5f;
 	
 	//object
 	private Transform objectTransform;
@@ -72,7 +72,7 @@ public class BounceEffect : MonoBehaviour
 		this.MAX_SCALE = maxScale;
 		// Sets the number of oscillations over the one-second bounce: BOUNCE = 2 gives two full
 		// cosine cycles.
-		P1_BOUNCE = Mathf.PI * 2.0f * this.BOUNCE;
+		BOUNCE_FREQUENCY = Mathf.PI * 2.0f * this.BOUNCE;
 		objectTransform.localScale = defaultScale;
 	}
 	
@@ -116,7 +116,7 @@ public class BounceEffect : MonoBehaviour
 			// The phase starts at 1.5π, where cos is 0, so the scale starts at the default. The
 			// abs() then makes every lobe an outward bulge, shrinking linearly to nothing at t =
 			// 1. Example: MAX_SCALE 4 at t = 0.125 adds about 3.5 to x and y.
-			float phase = (P1_BOUNCE * t) + P2_BOUNCE;
+			float phase = (BOUNCE_FREQUENCY * t) + BOUNCE_PHASE;
 			float scaleOffset = Mathf.Cos(phase);
 			scaleOffset *= MAX_SCALE * (1.0f-t);
 			
